@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using CommonSkill;
 using DataModels;
+using SmoothMoves;
 
 /// <summary>
 /// Placeable defender that applies perks to its two skills, picks targets in range and shows its
@@ -60,7 +61,7 @@ public class CFriend : MonoBehaviour
 	GameObject cooldownObj;
 	CooldownObj Cooldown;
 
-	public PLAY_MODE mode = PLAY_MODE.SET;
+	public PLAY_MODE mode = PLAY_MODE.DEPLOY_MODE;
 
 	int nColCount;
 	BoxCollider collider;
@@ -151,33 +152,33 @@ public class CFriend : MonoBehaviour
 	public void GetPerkAbility(DataModels.PerkEffect effect, bool bPixie)
 	{
 		CommonSkill.CSkill pSkill = null;
-		// For BOTH, pSkill is the normal skill, and each case adds the active skill itself where
-		// it supports BOTH.
-		if (effect.target == ABILITY_TARGET.ACTIVE_SKILL)
+		// For Both, pSkill is the normal skill, and each case adds the active skill itself where
+		// it supports Both.
+		if (effect.target == ABILITY_TARGET.ActiveSkill)
 		{
 			pSkill = m_activeSkill;
 		}
-		else if (effect.target == ABILITY_TARGET.NORMAL_SKILL)
+		else if (effect.target == ABILITY_TARGET.NormalSkill)
 		{
 			pSkill = m_normalSkill;
 		}
-		else if (effect.target == ABILITY_TARGET.BOTH)
+		else if (effect.target == ABILITY_TARGET.Both)
 		{
 			pSkill = m_normalSkill;
 		}
 
 		switch (effect.effect)
 		{
-		case ABILITY_TYPE.HANDICAP_SLOW_DURATION:
-			// A duration modifier, separate from HANDICAP_SLOW, which adds to m_fDuration
+		case ABILITY_TYPE.AddCCTime:
+			// A duration modifier, separate from AddSlow, which adds to m_fDuration
 			// directly.
 			pSkill.m_onHit.AddDurationMod(effect.effectValue);
-			if (effect.target == ABILITY_TARGET.BOTH)
+			if (effect.target == ABILITY_TARGET.Both)
 			{
 				m_activeSkill.m_onHit.AddDurationMod(effect.effectValue);
 			}
 			break;
-		case ABILITY_TYPE.EXPLOSIVE_BULLET:
+		case ABILITY_TYPE.AddExplosion:
 			// Only projectile skills can become explosive; other skill types ignore this perk.
 			if (pSkill.m_skillType == SKILL_TYPE.SKILL_PROJ)
 			{
@@ -185,34 +186,34 @@ public class CFriend : MonoBehaviour
 				pSkill.m_fHitRadius += effect.effectValue;
 			}
 			break;
-		case ABILITY_TYPE.INCREASE_DMG_RANGE:
+		case ABILITY_TYPE.AddExpRange:
 			{
 				pSkill.m_fHitRadius += effect.effectValue;
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.m_fHitRadius += effect.effectValue;
 				}
 				break;
 			}
-		case ABILITY_TYPE.MISS:
+		case ABILITY_TYPE.AddMiss:
             {
 				pSkill.SetMiss(effect.effectValue);
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.SetMiss(effect.effectValue);
 				}
 				break;
 			}
-		case ABILITY_TYPE.INCREASE_RANGE:
+		case ABILITY_TYPE.AddRange:
             {
 	            pSkill.m_fSkillRange += effect.effectValue;
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
                 {
 	                m_activeSkill.m_fSkillRange += effect.effectValue;
                 }
                 break;
             }
-		case ABILITY_TYPE.HANDICAP_SLOW:
+		case ABILITY_TYPE.AddSlow:
             {
 	            pSkill.m_onHit.m_targetType = TARGET_TYPE.TYPE_MONSTER;
 	            pSkill.m_onHit.m_type = AURA_TYPE.AURA_SLOW;
@@ -220,7 +221,7 @@ public class CFriend : MonoBehaviour
 				// replacing them.
 				pSkill.m_onHit.m_fValue1 += effect.effectValue;  // decrease speed
 				pSkill.m_onHit.m_fDuration += effect.duration;  //slow duration seoncd
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.m_onHit.m_targetType = TARGET_TYPE.TYPE_MONSTER;
 					m_activeSkill.m_onHit.m_type =AURA_TYPE.AURA_SLOW;
@@ -229,12 +230,12 @@ public class CFriend : MonoBehaviour
 				}
 				break;
 			}
-		case ABILITY_TYPE.HANDICAP_STUN:
+		case ABILITY_TYPE.AddStun:
             {
 	            pSkill.m_onHit.m_targetType = TARGET_TYPE.TYPE_MONSTER;
                 pSkill.m_onHit.m_type = AURA_TYPE.AURA_STUN;
 				pSkill.m_onHit.m_fDuration += effect.duration;  //stun seconds
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.m_onHit.m_targetType = TARGET_TYPE.TYPE_MONSTER;
 					m_activeSkill.m_onHit.m_type = AURA_TYPE.AURA_STUN;
@@ -242,82 +243,82 @@ public class CFriend : MonoBehaviour
 				}
                 break;
             }
-		case ABILITY_TYPE.INCREASE_EXP:
+		case ABILITY_TYPE.ExpUp:
             {
 				m_fBonusExpRate += effect.effectValue;
                 break;
 			}
-		case ABILITY_TYPE.PHYSICAL_DMG:
+		case ABILITY_TYPE.FDmgConvrt:
 			{
 				// The attack-type perks overwrite each other, so whichever is applied last decides
 				// the type.
 				pSkill.m_attackType = ATTACK_TYPE.Fixed;
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.m_attackType = ATTACK_TYPE.Fixed;
 				}
 				break;
 			}
-		case ABILITY_TYPE.PURE_DMG:
+		case ABILITY_TYPE.FDmgUpAdd:
 			{
 				pSkill.m_nDmg += (int)effect.effectValue;
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.m_nDmg += (int)effect.effectValue;
 				}
 				break;
 			}
-		case ABILITY_TYPE.INCREASE_GOLD:
+		case ABILITY_TYPE.GoldUp:
 			{
 				m_fBonusGoldRate += effect.effectValue;
 				break;
 			}
-		case ABILITY_TYPE.MAGIC_DMG:
+		case ABILITY_TYPE.MDmgConvrt:
 			{
 				pSkill.m_attackType = ATTACK_TYPE.Magical;
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.m_attackType = ATTACK_TYPE.Magical;
 				}
 				break;
 			}
-		case ABILITY_TYPE.INCREASE_DMG:
+		case ABILITY_TYPE.PDmgAdd:
 			{
 				pSkill.m_nDmg += (int)effect.effectValue;
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.m_nDmg += (int)effect.effectValue;
 				}
 				break;
 			}
-		case ABILITY_TYPE.INCREASE_SPEED:
+		case ABILITY_TYPE.Cooldown:
 			{
 				pSkill.m_fBonusFireRate += effect.effectValue;
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.m_fBonusFireRate += effect.effectValue;
 				}
 				break;
 			}
-		case ABILITY_TYPE.INCREASE_ADD_DMG:
+		case ABILITY_TYPE.MDmgUpAdd:
 			{
 				pSkill.m_nDmg += (int)effect.effectValue;
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.m_nDmg += (int)effect.effectValue;
 				}
 				break;
 			}
-		case ABILITY_TYPE.PHYSICAL_DMG_UP:
+		case ABILITY_TYPE.PDmgConvrt:
 			{
 				pSkill.m_attackType = ATTACK_TYPE.Physical;
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.m_attackType = ATTACK_TYPE.Physical;
 				}
 				break;
 			}
-        case ABILITY_TYPE.INCREASE_SENSING :
+        case ABILITY_TYPE.ShowStealth :
                 {
 					// A value above 0.01 widens the sensing range; a value at or near zero instead
 					// grants stealth detection.
@@ -328,47 +329,47 @@ public class CFriend : MonoBehaviour
                     break;
                 }
 
-		case ABILITY_TYPE.PIERCING_BULLET:
+		case ABILITY_TYPE.ChangeToPierce:
 			{
 				pSkill.m_projType = PROJ_TYPE.PROJ_PIERCE;
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.m_projType = PROJ_TYPE.PROJ_PIERCE;
 				}
 				break;
 			}
-		case ABILITY_TYPE.HOMING_MISSILE:
+		case ABILITY_TYPE.ChangeToHoming:
 			{
 				pSkill.m_projType = PROJ_TYPE.PROJ_HOMING;
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.m_projType = PROJ_TYPE.PROJ_HOMING;
 				}
 				break;
 			}
-		case ABILITY_TYPE.CURVE_BULLET:
+		case ABILITY_TYPE.ChangeToCurved:
 			{
 				pSkill.m_projType = PROJ_TYPE.PROJ_CURVED;
-				if (effect.target == ABILITY_TARGET.BOTH)
+				if (effect.target == ABILITY_TARGET.Both)
 				{
 					m_activeSkill.m_projType = PROJ_TYPE.PROJ_CURVED;
 				}
 				break;
 			}
-		case ABILITY_TYPE.INCREASE_PROJ_SPEED:
+		case ABILITY_TYPE.ChangeBulletSpeed:
 			{
-				// This case and those below it change only pSkill, so BOTH affects only the normal
+				// This case and those below it change only pSkill, so Both affects only the normal
 				// skill here.
 				pSkill.m_fBulletSpeedMod += effect.effectValue;
 				break;
 			}
-		case ABILITY_TYPE.CRITICAL_HIT:
+		case ABILITY_TYPE.AddChanceCritical:
 			{
 				pSkill.m_fCriticalRate += effect.effectValue;
                
 				break;
 			}
-		case ABILITY_TYPE.TRIGER_EXPLODE:
+		case ABILITY_TYPE.AddChanceExplosion:
 			{
 				// Chance effects are kept in a list, so the same perk applied twice adds two
 				// independent rolls.
@@ -379,7 +380,7 @@ public class CFriend : MonoBehaviour
 				pSkill.m_listChance.Add(pEffect);
 				break;
 			}
-		case ABILITY_TYPE.TRIGGER_PIERCE:
+		case ABILITY_TYPE.AddChanceChgProjType:
 			{
 				CommonSkill.CChanceEffect pEffect = new CommonSkill.CChanceEffect();
 				pEffect.type = CHANCE_TYPE.Chance_Pierce;
@@ -388,7 +389,7 @@ public class CFriend : MonoBehaviour
 				pSkill.m_listChance.Add(pEffect);
 				break;
 			}
-		case ABILITY_TYPE.TRIGGER_STUN:
+		case ABILITY_TYPE.AddChanceStun:
 			{
 				CommonSkill.CChanceEffect pEffect = new CommonSkill.CChanceEffect();
 				pEffect.type = CHANCE_TYPE.Chance_Stun;
@@ -397,7 +398,7 @@ public class CFriend : MonoBehaviour
 				pSkill.m_listChance.Add(pEffect);
 				break;
 			}
-		case ABILITY_TYPE.TRIGGER_SLOW:
+		case ABILITY_TYPE.AddChanceSlow:
 			{
 				CommonSkill.CChanceEffect pEffect = new CommonSkill.CChanceEffect();
 				pEffect.type = CHANCE_TYPE.Chance_Slow;
@@ -406,7 +407,7 @@ public class CFriend : MonoBehaviour
 				pSkill.m_listChance.Add(pEffect);
 				break;
 			}
-		case ABILITY_TYPE.TRIGGER_KILL:
+		case ABILITY_TYPE.AddChanceKill:
 			{
 				CommonSkill.CChanceEffect pEffect = new CommonSkill.CChanceEffect();
 				pEffect.type = CHANCE_TYPE.Chance_Kill;
@@ -415,7 +416,7 @@ public class CFriend : MonoBehaviour
 				pSkill.m_listChance.Add(pEffect);
 				break;
 			}
-		case ABILITY_TYPE.AURA_SPEED_UP:
+		case ABILITY_TYPE.AddFireRateAura:
 			{
 				CommonSkill.CChanceEffect pEffect = new CommonSkill.CChanceEffect();
 				pEffect.type = CommonSkill.CHANCE_TYPE.Aura_FireRate;
@@ -427,7 +428,7 @@ public class CFriend : MonoBehaviour
 				pSkill.m_listChance.Add(pEffect);
 				break;
 			}
-        case ABILITY_TYPE.AURA_DMGNSPEED:
+        case ABILITY_TYPE.AddAtkAura:
             {
                 CommonSkill.CChanceEffect pEffect = new CommonSkill.CChanceEffect();
                 pEffect.type =  CommonSkill.CHANCE_TYPE.Aura_DmgNRate;
@@ -437,23 +438,23 @@ public class CFriend : MonoBehaviour
 		        pSkill.m_listChance.Add(pEffect);
                 break;
             }
-        case ABILITY_TYPE.FIRST_TARGET:
+        case ABILITY_TYPE.ChangeFirstTarget:
 		{
 			// Targeting perks replace one another; the last applied rule wins.
 			m_targetingType = Defines.TARGETTING_TYPE.FIRST_TARGET;
 			break;
 		}
-        case ABILITY_TYPE.WEAKEST_TARGET:
+        case ABILITY_TYPE.ChangeWeakTarget:
 		{
 			m_targetingType = Defines.TARGETTING_TYPE.WEAKEST_TARGET;
 			break;
 		}
-        case ABILITY_TYPE.STRONGEST_TARGET:
+        case ABILITY_TYPE.ChangeStrongTarget:
 		{
 			m_targetingType = Defines.TARGETTING_TYPE.STRONGEST_TARGET;
 			break;
 		}
-        case ABILITY_TYPE.RANDOM_TARGET:
+        case ABILITY_TYPE.ChangeRandomTarget:
 		{
 			m_targetingType = Defines.TARGETTING_TYPE.RANDOM_TARGET;
 			break;
@@ -493,9 +494,9 @@ public class CFriend : MonoBehaviour
 
 		switch (mode)
 		{
-			case PLAY_MODE.SET:
+			case PLAY_MODE.DEPLOY_MODE:
 				m_boneAnimation.Stop();
-				// The placement collider is turned on in SET mode so overlap with roads and other
+				// The placement collider is turned on in DEPLOY_MODE so overlap with roads and other
 				// units can be detected.
 				if (collider)
 					collider.enabled = true;
@@ -504,8 +505,8 @@ public class CFriend : MonoBehaviour
 					this.Range.SetActive(true);
 				}
 				break;
-			case PLAY_MODE.GAME:
-				// The ready glow is hidden in GAME mode, since Update stops refreshing it there.
+			case PLAY_MODE.STAND_MODE:
+				// The ready glow is hidden in STAND_MODE, since Update stops refreshing it there.
 				this.ReadyAura.gameObject.SetActive(false);
 				if (Range != null)
 				{
@@ -513,7 +514,7 @@ public class CFriend : MonoBehaviour
 				}
 				m_boneAnimation.Play();
 				break;
-			case PLAY_MODE.EDIT:
+			case PLAY_MODE.GAME_MODE:
 				m_boneAnimation.Play();
 				if (Range != null)
 				{
@@ -544,8 +545,8 @@ public class CFriend : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-		// In GAME mode no cooldown display, state update or firing runs.
-		if (mode == PLAY_MODE.GAME) return;
+		// In STAND_MODE no cooldown display, state update or firing runs.
+		if (mode == PLAY_MODE.STAND_MODE) return;
 		if (bPause)
 		{
 			// While paused only the indicator's position is kept in step with the unit.
@@ -579,8 +580,8 @@ public class CFriend : MonoBehaviour
 				cooldownObj.SetActive(false);
 		}
 		m_state.Update();
-		// Automatic firing only happens in EDIT mode.
-		if (mode != PLAY_MODE.EDIT)
+		// Automatic firing only happens in GAME_MODE.
+		if (mode != PLAY_MODE.GAME_MODE)
 		{
 			return;
 		}
@@ -927,7 +928,7 @@ public class CFriend : MonoBehaviour
 	void OnTriggerEnter(Collider other)
 	{
 		// Overlap counting and tinting only happen while the unit is being placed.
-		if (mode == PLAY_MODE.SET)
+		if (mode == PLAY_MODE.DEPLOY_MODE)
 		{
 			if (other.gameObject.layer == LayerMask.NameToLayer("ROAD")
 				|| other.gameObject.layer == LayerMask.NameToLayer("FRIEND"))
@@ -941,7 +942,7 @@ public class CFriend : MonoBehaviour
 	}
 	void OnTriggerExit(Collider other)
 	{
-		if (mode == PLAY_MODE.SET)
+		if (mode == PLAY_MODE.DEPLOY_MODE)
 		{
 			if (other.gameObject.layer == LayerMask.NameToLayer("ROAD")
 				|| other.gameObject.layer == LayerMask.NameToLayer("FRIEND"))

@@ -141,12 +141,12 @@ public class CGameManager : MonoBehaviour
     {
         switch (wave.m_status)
         {
-            case WAVE_STATUS.WAIT_FOR_START:
-            case WAVE_STATUS.WAIT_FOR_END:
+            case WAVE_STATUS.WAVE_GOING:
+            case WAVE_STATUS.WAVE_AFTER:
                 CurWaveStartTime += pauseDuration;
                 break;
-            case WAVE_STATUS.READY_TO_SPAWN:
-            case WAVE_STATUS.DONE:
+            case WAVE_STATUS.WAVE_WAITING:
+            case WAVE_STATUS.WAVE_DONE:
             default:
                 break;
         }
@@ -154,11 +154,11 @@ public class CGameManager : MonoBehaviour
 
     /// <summary>
     /// Returns -1 for a finished wave, 0 while paused and 1 otherwise. Update stops at the first
-    /// wave that is not DONE, so waves run one after another in list order.
+    /// wave that is not WAVE_DONE, so waves run one after another in list order.
     /// </summary>
     int ProcessWave(Wave wave)
     {
-        if (wave.m_status == WAVE_STATUS.DONE)
+        if (wave.m_status == WAVE_STATUS.WAVE_DONE)
             return -1;
 
         if (bPause || bTutorialPause)
@@ -166,23 +166,23 @@ public class CGameManager : MonoBehaviour
 
         switch (wave.m_status)
         {
-            case WAVE_STATUS.WAIT_FOR_START:
+            case WAVE_STATUS.WAVE_GOING:
                 if (ProcessSubWave(wave))
                 {
-                    wave.m_status = WAVE_STATUS.WAIT_FOR_END;
+                    wave.m_status = WAVE_STATUS.WAVE_AFTER;
                 }
                 break;
-            case WAVE_STATUS.WAIT_FOR_END:
+            case WAVE_STATUS.WAVE_AFTER:
                 // m_fPreWatingTime is measured from the wave's start time, not from its last
                 // spawn. If the spawns already took longer than that, the wave ends on the next
                 // frame.
                 if (CurWaveStartTime + wave.m_fPreWatingTime <= Time.timeSinceLevelLoad)
                 {
-                    wave.m_status = WAVE_STATUS.DONE;
+                    wave.m_status = WAVE_STATUS.WAVE_DONE;
                 }
                 break;
-            case WAVE_STATUS.READY_TO_SPAWN:
-                wave.m_status = WAVE_STATUS.WAIT_FOR_START;
+            case WAVE_STATUS.WAVE_WAITING:
+                wave.m_status = WAVE_STATUS.WAVE_GOING;
                 CurWaveStartTime = Time.timeSinceLevelLoad;
                 break;
         }
@@ -329,9 +329,9 @@ public class CGameManager : MonoBehaviour
             Defines.MyProfile.nAvailableCount = Defines.MyProfile.stageInfo.nRequiredSupplies;
         }
         
-        // PlayerPrefs returns 0 for keys never saved.
-        Defines.MyProfile.BgmMgr.bgmVolume = PlayerPrefs.GetFloat("BgmVolume");
-        Defines.MyProfile.BgmMgr.soundVolume = PlayerPrefs.GetFloat("SfxVolume");
+        // Volumes never saved are full, as in the main menu.
+        Defines.MyProfile.BgmMgr.bgmVolume = PlayerPrefs.GetFloat("BgmVolume", 1.0f);
+        Defines.MyProfile.BgmMgr.soundVolume = PlayerPrefs.GetFloat("SfxVolume", 1.0f);
         
         BgmSlider.sliderValue = Defines.MyProfile.BgmMgr.bgmVolume;
         SfxSlider.sliderValue = Defines.MyProfile.BgmMgr.soundVolume;
@@ -365,7 +365,7 @@ public class CGameManager : MonoBehaviour
 			PlayerPos.transform.rotation
 		);
         m_player.GetComponent<CFriend>().Init(this, Defines.MyProfile.user.charData[0].nLv );
-        m_player.GetComponent<CFriend>().SetDeployMode(PLAY_MODE.NORMAL_MODE);
+        m_player.GetComponent<CFriend>().SetDeployMode(PLAY_MODE.GAME_MODE);
         m_friends.Add(m_player);
 
         // The range marker is scaled to the active skill's diameter.
@@ -389,7 +389,7 @@ public class CGameManager : MonoBehaviour
 
             m_player.GetComponent<CFriend>().GetPerkAbility(perkEffect, true);
 
-            if (Pixie.data.effect2 != ABILITY_TYPE.NONE)
+            if (Pixie.data.effect2 != ABILITY_TYPE.None)
             {
                 perkEffect.effect = Pixie.data.effect2;
                 perkEffect.effectValue = Pixie.data.effectValue2;
@@ -646,7 +646,7 @@ public class CGameManager : MonoBehaviour
         	if( nCountdown == 3 && Time.timeSinceLevelLoad >= 1 )
 			{
 				SoundReadyGo.Play();
-				Notice(nCountdown.ToString());
+				Notice("Ready");
 				nCountdown = 2;
 			}
             else if (nCountdown == 2 && Time.timeSinceLevelLoad >= 2)
@@ -802,7 +802,7 @@ public class CGameManager : MonoBehaviour
             m_treasure.transform.position = m_carrier.transform.position;
         }
 
-        // bWaveDone becomes true only when every wave reports DONE. NotifyRemove needs that
+        // bWaveDone becomes true only when every wave reports WAVE_DONE. NotifyRemove needs that
         // together with zero live monsters to declare a win.
         bool bDone = false;
         for (int i = 0; i < m_Wave.Count; ++i)
@@ -992,8 +992,8 @@ public class CGameManager : MonoBehaviour
 
         int nRemain = m_flyMonsters.Count + m_groundMonsters.Count;
         
-        // Victory needs every wave finished and no monster left alive.
-        if (bWaveDone && nRemain == 0)
+        // Victory needs every wave finished and no monster left alive, and not the carrier's escape.
+        if (bWaveDone && nRemain == 0 && m_carrier == null)
         {
             GameWin();
         }
@@ -1003,7 +1003,7 @@ public class CGameManager : MonoBehaviour
     /// Appends to tmpList without clearing it. The collider radius widens the hit test. When
     /// targeting, stealthy monsters are skipped unless they have been revealed.
     /// </summary>
-    public void GetMonsterInRadius(Vector3 vPos, float fRadius, SKILL_TYPE2 type, ref List<GameObject> tmpList, bool IsForTargeting)
+    public void GetMonsterInRadius(Vector3 vPos, float fRadius, SKILL_TYPE2 type, ref List<GameObject> tmpList, bool IsForTargeting = false)
     {
         if ((type == SKILL_TYPE2.Ground) || (type == SKILL_TYPE2.Both))
         {
@@ -1296,13 +1296,13 @@ public class CGameManager : MonoBehaviour
         bool ret = false;
         switch (quest.type)
         {
-            case QUEST_TYPE.KILL_CHARACTER:
+            case QUEST_TYPE.SPECIAL_KILL:
                 if (specialKillCount >= quest.nValue)
                 {
                     ret = true;
                 }
                 break;
-            case QUEST_TYPE.PERFECT:
+            case QUEST_TYPE.PERFECT_DEFENCE:
                 // A positive nValue asks for a defence with no treasure pickup. An nValue of 0
                 // passes only if the treasure was picked up at least once.
                 if ( (bPerfectDefence && quest.nValue > 0) || (!bPerfectDefence && quest.nValue == 0) )
@@ -1310,25 +1310,25 @@ public class CGameManager : MonoBehaviour
                     ret = true;
                 }
                 break;
-            case QUEST_TYPE.USE_MORE_SKILL:
+            case QUEST_TYPE.USE_SKILL_OVER:
                 // MORE and LESS use strict comparisons, so an nValue equal to the count fails.
                 // USE_LESS_TOUCH is the only type that passes on equality.
                 if( skillCount > quest.nValue )
                     ret = true;
                 break;
-            case QUEST_TYPE.USE_LESS_SKILL:
+            case QUEST_TYPE.USE_SKILL_UNDER:
                 if( skillCount < quest.nValue )
                     ret = true;
                 break;
-            case QUEST_TYPE.USE_MORE_CHARACTER:
+            case QUEST_TYPE.USE_CHARACTER_OVER:
                 if( m_friends.Count > quest.nValue )
                     ret = true;
                 break;
-            case QUEST_TYPE.USE_LESS_CHARACTER:
+            case QUEST_TYPE.USE_CHARACTER_UNDER:
                 if( m_friends.Count < quest.nValue )
                     ret = true;
                 break;
-            case QUEST_TYPE.USE_LESS_TOUCH:
+            case QUEST_TYPE.TREASURE_TOUCH_COUNT:
                 if (touchCount <= quest.nValue)
                     ret = true;
                 break;
@@ -1572,7 +1572,7 @@ public class CGameManager : MonoBehaviour
 
                 // Depth is taken from the y position so sprite overlap matches screen height.
                 m_pDeploying.transform.position = new Vector3(m_pDeploying.transform.position.x, m_pDeploying.transform.position.y, m_pDeploying.transform.position.y * 0.001f);
-                m_pDeploying.GetComponent<CFriend>().SetDeployMode(PLAY_MODE.NORMAL_MODE);
+                m_pDeploying.GetComponent<CFriend>().SetDeployMode(PLAY_MODE.GAME_MODE);
                 m_friends.Add(m_pDeploying);
                 if (m_pDeploying.GetComponent<CFriend>().m_bStealthFinder)
                 {
@@ -1620,49 +1620,49 @@ public class CGameManager : MonoBehaviour
 
     public void OnPushDeploy1()
     {
-        if (Defines.MyProfile.user.charData[1].status == CHAR_STATUS.OWNED)
+        if (Defines.MyProfile.user.charData[1].status == CHAR_STATUS.STAT_WAITING)
         {
             DeployChar(1);
         }
     }
     public void OnPushDeploy2()
     {
-        if (Defines.MyProfile.user.charData[2].status == CHAR_STATUS.OWNED)
+        if (Defines.MyProfile.user.charData[2].status == CHAR_STATUS.STAT_WAITING)
         {
             DeployChar(2);
         }
     }
     public void OnPushDeploy3()
     {
-        if (Defines.MyProfile.user.charData[3].status == CHAR_STATUS.OWNED)
+        if (Defines.MyProfile.user.charData[3].status == CHAR_STATUS.STAT_WAITING)
         {
             DeployChar(3);
         }
     }
     public void OnPushDeploy4()
     {
-        if (Defines.MyProfile.user.charData[4].status == CHAR_STATUS.OWNED)
+        if (Defines.MyProfile.user.charData[4].status == CHAR_STATUS.STAT_WAITING)
         {
             DeployChar(4);
         }
     }
     public void OnPushDeploy5()
     {
-        if (Defines.MyProfile.user.charData[5].status == CHAR_STATUS.OWNED)
+        if (Defines.MyProfile.user.charData[5].status == CHAR_STATUS.STAT_WAITING)
         {
             DeployChar(5);
         }
     }
     public void OnPushDeploy6()
     {
-        if (Defines.MyProfile.user.charData[6].status == CHAR_STATUS.OWNED)
+        if (Defines.MyProfile.user.charData[6].status == CHAR_STATUS.STAT_WAITING)
         {
             DeployChar(6);
         }
     }
     public void OnPushDeploy7()
     {
-        if (Defines.MyProfile.user.charData[7].status == CHAR_STATUS.OWNED)
+        if (Defines.MyProfile.user.charData[7].status == CHAR_STATUS.STAT_WAITING)
         {
             DeployChar(7);
         }

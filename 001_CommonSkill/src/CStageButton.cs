@@ -59,23 +59,23 @@ public class CStageButton : MonoBehaviour {
 			star2.SetActive(true);
 			star3.SetActive(true);
 
-			type = CLEAR_TYPE._Cleared_;
+			type = CLEAR_TYPE.TYPE_PERFECT;
 
 			break;
 		}
 
 		switch( type )
 		{
-		case CLEAR_TYPE._OPENED_:
+		case CLEAR_TYPE.TYPE_AVAILABLE:
 			this.back.spriteName = "stage_select";
 			break;
 
-		case CLEAR_TYPE._Cleared_:
+		case CLEAR_TYPE.TYPE_PERFECT:
 			this.back.spriteName = "stage_done";
 			break;
 
 		// Locked stages hide their number and stop sending button messages.
-		case CLEAR_TYPE._LOCKED_:
+		case CLEAR_TYPE.TYPE_LOCKED:
 			this.back.spriteName = "stage_lock";
 			this.text.text = string.Empty;
 			// Never re-enabled here, so reusing a button that was once locked keeps it

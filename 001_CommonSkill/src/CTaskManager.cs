@@ -38,7 +38,7 @@ public class CTaskManager : MonoBehaviour
 	private GameObject TaskPrefab = null;
 	private GameObject WorkingTaskPrefab = null;
 	
-	private bool bTaskStatusChanged = false;
+	private bool bTaskStatusChanged = true;
 	// Use this for initialization
 	void Start ()
 	{
@@ -49,6 +49,7 @@ public class CTaskManager : MonoBehaviour
 		//load base prefab files
 		TaskPrefab = (GameObject)Resources.Load("Prefab/UI/AbleTaskObj", typeof(GameObject));
 		WorkingTaskPrefab = (GameObject)Resources.Load("Prefab/UI/WorkingTaskObj", typeof(GameObject));
+		Init();
 	}
 	
 	void OnDestroy()
@@ -98,8 +99,9 @@ public class CTaskManager : MonoBehaviour
 		else
 		{
 			// Restores the schedule from the saved profile; a missing value means a fresh profile,
-			// which gets a full board at once.
-			nextCreationTime = DateTime.Parse(Defines.MyProfile.user.taskCreationTime);
+			// which gets a full board at once. The saved time is the last batch's, so the next is one
+			// interval later.
+			nextCreationTime = DateTime.Parse(Defines.MyProfile.user.taskCreationTime).Add(new TimeSpan(0, fCreationDuration, 0));
 		}
 	}
 	
@@ -137,34 +139,34 @@ public class CTaskManager : MonoBehaviour
 	{
 		switch(task)
 		{
-			case TASK.HOUSE_CLEANING :
+			case TASK.HouseCleaning :
 				return getNames(task) + "'s";
 		
-			case TASK.CHOPPING_WOOD :
+			case TASK.ChoppingWood :
 				return getNames(task);
 			
-			case TASK.BABY_SITTING :
+			case TASK.BabySitting :
 				return "dorin";
 			
-			case TASK.DELIVERY :
+			case TASK.LunchDelivery :
 				return getNames(task);
 			
-			case TASK.COOKING :
+			case TASK.CookingForLunch :
 				return getNames(task);
 			
-			case TASK.SOWING :
+			case TASK.SowingSeeds :
 				return getNames(task) + "'s farm";
 			
-			case TASK.COLLECTING_BERRIES :
+			case TASK.CollectingBerries :
 				return getNames(task);
 			
-			case TASK.MAKING_POTION :
+			case TASK.MakingPotion :
 				return "daisy's shop";
 			
-			case TASK.COLLECTING_HERBS :
+			case TASK.CollectingHerbs :
 				return "daisy";
 			
-			case TASK.MERCHANT :
+			case TASK.EscortMerchant :
 				return "next town";
 		}
 		return null;
@@ -174,37 +176,37 @@ public class CTaskManager : MonoBehaviour
 	{
 		switch(task)
 		{
-			case TASK.HOUSE_CLEANING :
+			case TASK.HouseCleaning :
 				return "House cleaning at ";
 		
-			case TASK.CHOPPING_WOOD :
+			case TASK.ChoppingWood :
 				return "Chopping wood for ";
 			
-			case TASK.BABY_SITTING :
+			case TASK.BabySitting :
 				return "Baby sitting for ";
 			
-			case TASK.DELIVERY :
+			case TASK.LunchDelivery :
 				return "Lunch delivery for ";
 			
-			case TASK.COOKING :
+			case TASK.CookingForLunch :
 				return "Cooking for ";
 			
-			case TASK.SOWING :
+			case TASK.SowingSeeds :
 				return "Sowing seeds at ";
 			
-			case TASK.COLLECTING_BERRIES :
+			case TASK.CollectingBerries :
 				return "Collecting berries for ";
 			
-			case TASK.MAKING_POTION :
+			case TASK.MakingPotion :
 				return "Making potion at ";
 			
-			case TASK.COLLECTING_HERBS :
+			case TASK.CollectingHerbs :
 				return "Collecting herbs for ";
 			
-			case TASK.MERCHANT :
+			case TASK.EscortMerchant :
 				return "Escort a merchant to ";
 			
-			case TASK.SELLING :
+			case TASK.SellingSupplies :
 				return "Baby sitting for ";
 			
 		}
@@ -244,7 +246,7 @@ public class CTaskManager : MonoBehaviour
 			
 			switch(info.taskType)
 			{
-			case TASK_TYPE.DELIVERING_FRESH_FOODS :
+			case TASK_TYPE.Housework :
 				// Upper bounds are exclusive, so this picks task 0 or 1, and the single-value
 				// ranges below always give their lower bound.
 				TASK t1 = (TASK)UnityEngine.Random.Range(0,2);
@@ -255,36 +257,36 @@ public class CTaskManager : MonoBehaviour
 				info.nEstTime = info.nLv * 1;
 				info.taskName = getTaskString(t1) + getPlace(t1);
 				break;
-			case TASK_TYPE.ENJOYING_LESURE :
+			case TASK_TYPE.Cook :
 				TASK t2 = (TASK)UnityEngine.Random.Range(3,4);
 				info.nReward = info.nLv * 5 + 5;
 				info.nExp = info.nLv * 5 + 10;
 				info.nEstTime = info.nLv * 1;
 				info.taskName = getTaskString(t2) + getPlace(t2);
 				break;
-			case TASK_TYPE.FARMING :
+			case TASK_TYPE.Cultivation :
 				TASK t3 = (TASK)UnityEngine.Random.Range(5,6);
 				info.nReward = info.nLv * 5 + 5;
 				info.nExp = info.nLv * 5 + 10;
 				info.nEstTime = info.nLv * 1;
 				info.taskName = getTaskString(t3) + getPlace(t3);
 				break;
-			case TASK_TYPE.MAKING_POTION :
+			case TASK_TYPE.Alchemy :
 				TASK t4 = (TASK)UnityEngine.Random.Range(7,8);
 				info.nReward = info.nLv * 5 + 5;
 				info.nExp = info.nLv * 5 + 10;
 				info.nEstTime = info.nLv * 1;
 				info.taskName = getTaskString(t4) + getPlace(t4);
 				break;
-			case TASK_TYPE.ESCORT_MERCHANT :
-				TASK t5 = TASK.MERCHANT;
+			case TASK_TYPE.Protection :
+				TASK t5 = TASK.EscortMerchant;
 				info.nReward = info.nLv * 5 + 5;
 				info.nExp = info.nLv * 5 + 10;
 				info.nEstTime = info.nLv * 1;
 				info.taskName = getTaskString(t5) + getPlace(t5);
 				break;
-			case TASK_TYPE.SELLING_SUPPLY :
-				TASK t6 = TASK.SELLING;
+			case TASK_TYPE.Sales :
+				TASK t6 = TASK.SellingSupplies;
 				info.nReward = info.nLv * 5 + 5;
 				info.nExp = info.nLv * 5 + 10;
 				info.nEstTime = info.nLv * 1;
@@ -306,6 +308,19 @@ public class CTaskManager : MonoBehaviour
 	
 	public bool AssignTask(TaskInfo info, int nCharID)
 	{
+		CharInfo worker = Defines.MyProfile.user.charData[nCharID];
+		if(Defines.MyProfile.user.assignedTask.Count >= nMaxAssignableTask || worker.status != CHAR_STATUS.STAT_WAITING)
+			return false;
+		WorkingTask task = new WorkingTask();
+		task.Init();
+		task.task = info;
+		task.workerID = nCharID;
+		task.strCompleteDate = DateTime.Now.AddMinutes(info.nEstTime).ToString();
+		Defines.MyProfile.user.assignedTask.Add(task);
+		Defines.MyProfile.user.availableTask.Remove(info);
+		worker.status = CHAR_STATUS.STAT_ON_DUTY;
+		bTaskStatusChanged = true;
+		Defines.MyProfile.Save();
 		return true;
 	}
 	
@@ -337,7 +352,7 @@ public class CTaskManager : MonoBehaviour
 		{
 			if(completed.workerID == each.nID)
 			{
-				each.status = CHAR_STATUS.NORMAL;
+				each.status = CHAR_STATUS.STAT_WAITING;
 				break;
 			}
 		}
@@ -429,7 +444,7 @@ public class CTaskManager : MonoBehaviour
 			// Index 0 is skipped, so charButton[i-1] matches charData[i].
 			for(int i=1; i<Defines.MyProfile.user.charData.Count; ++i)
 			{
-				if(Defines.MyProfile.user.charData[i].status != CHAR_STATUS.NORMAL)
+				if(Defines.MyProfile.user.charData[i].status != CHAR_STATUS.STAT_WAITING)
 				{
 					charButton[i-1].GetComponent<UIButton>().isEnabled = false;
 				}

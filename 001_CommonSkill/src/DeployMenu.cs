@@ -38,7 +38,7 @@ public class DeployMenu : MonoBehaviour {
 		// needs at least Count-1 slots.
 		for(int i=1; i<Defines.MyProfile.user.charData.Count; i++)
 		{
-			if(Defines.MyProfile.user.charData[i].status == DataModels.CHAR_STATUS._AVAILABLE_)
+			if(Defines.MyProfile.user.charData[i].status == DataModels.CHAR_STATUS.STAT_WAITING)
 			{
 				charB[i-1].SetActive(true);
 			}

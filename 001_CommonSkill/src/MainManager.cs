@@ -121,7 +121,7 @@ public class MainManager : MonoBehaviour
 		
 		for(int i=0; i<Defines.MyProfile.user.charData.Count; ++i)
 		{
-			if(Defines.MyProfile.user.charData[i].status != CHAR_STATUS.LOCKED)
+			if(Defines.MyProfile.user.charData[i].status != CHAR_STATUS.STAT_UNKNOWN)
 			{
 				UISprite deco = charPos[i].GetComponentInChildren<UISprite>();
 				if(deco)
@@ -135,7 +135,7 @@ public class MainManager : MonoBehaviour
 				
 				charObj[i].transform.parent = charPos[i].transform;
 				charObj[i].transform.localScale = new Vector3(3.0f, 3.0f, 1.0f);
-				charObj[i].GetComponent<CFriend>().SetDeployMode(PLAY_MODE.IN_SHOP);
+				charObj[i].GetComponent<CFriend>().SetDeployMode(PLAY_MODE.STAND_MODE);
 				charObj[i].GetComponent<CFriend>().GainPerk();
 				
 				// The third character is turned around to face the other way.
@@ -420,7 +420,7 @@ public class MainManager : MonoBehaviour
 	{
 		for(int i=0; i<Defines.MyProfile.user.charData.Count; i++)
 		{
-			if(Defines.MyProfile.user.charData[i].status == CHAR_STATUS.LOCKED)
+			if(Defines.MyProfile.user.charData[i].status == CHAR_STATUS.STAT_UNKNOWN)
 			{
 				charInfoButton[i].GetComponentInChildren<UISprite>().spriteName = "button_friend_Unknown";
 				charInfoButton[i].GetComponent<UIButton>().isEnabled = false;

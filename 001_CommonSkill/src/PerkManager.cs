@@ -21,7 +21,7 @@ public class PerkManager : MonoBehaviour {
 		if(charID < 0 || charID >= Defines.MyProfile.user.charData.Count)
 			return false;
 
-		if(Defines.MyProfile.user.charData[charID].status != DataModels.CHAR_STATUS.COMIN)
+		if(Defines.MyProfile.user.charData[charID].status != DataModels.CHAR_STATUS.STAT_WAITING)
 			return false;
 	   
 		if(!Defines.MyProfile.perkInfo.ContainsKey(nPerkID))

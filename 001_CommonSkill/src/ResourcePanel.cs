@@ -26,7 +26,7 @@ public class ResourcePanel : MonoBehaviour {
 
 		// With duration 2 and addedValue 100, at 0.5 s the label shows curValue + 25. When time
 		// passes duration, the total is committed and addedValue is reset to 0.
-		if(interporationTime <= duration && addedValue > 0)
+		if(interporationTime <= duration && addedValue != 0)
 		{
 			interporationTime += Time.deltaTime;
 			if(interporationTime > duration)

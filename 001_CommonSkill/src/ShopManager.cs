@@ -104,7 +104,7 @@ public class ShopManager : MonoBehaviour
 
 		if(true == IsCharTabed)
 		{
-			if(Defines.MyProfile.user.charData[5].status == DataModels.CHAR_STATUS.COMIN)
+			if(Defines.MyProfile.user.charData[5].status == DataModels.CHAR_STATUS.STAT_WAITING)
 			{
 				ItemButton1.SetActive(false);
 			}else
@@ -113,7 +113,7 @@ public class ShopManager : MonoBehaviour
 				ItemButton1.GetComponentInChildren<UISprite>().spriteName= charItem[1].GetComponent<ShopItem>().strIconName;	
 			}
 
-			if(Defines.MyProfile.user.charData[7].status == DataModels.CHAR_STATUS.COMIN)
+			if(Defines.MyProfile.user.charData[7].status == DataModels.CHAR_STATUS.STAT_WAITING)
 			{
 				ItemButton2.SetActive(false);
 			}else
@@ -189,7 +189,7 @@ public class ShopManager : MonoBehaviour
 			if(null == tempObj)
 				break;
 			
-			if(tempObj.GetComponent<ShopItem>().Type == ITEM_TYPE.CHAR)
+			if(tempObj.GetComponent<ShopItem>().Type == Defines.ITEM_TYPE.CHAR)
 			{
 				Count++;
 				charItem.Add(Count, tempObj);
@@ -323,18 +323,18 @@ public class ShopManager : MonoBehaviour
 		int nCamp = 0;
 		if(string.Compare(productID, "10001") == 0)	//hitomi
 		{
-			if(Defines.MyProfile.user.charData[5].status != DataModels.CHAR_STATUS.COMIN)
+			if(Defines.MyProfile.user.charData[5].status != DataModels.CHAR_STATUS.STAT_WAITING)
 			{
-				Defines.MyProfile.user.charData[5].status = DataModels.CHAR_STATUS.COMIN;
+				Defines.MyProfile.user.charData[5].status = DataModels.CHAR_STATUS.STAT_WAITING;
 				nCamp = 5;
 				isChar = true;
 			}
 			
 		}else if(string.Compare(productID, "10002") == 0) //nei
 		{	
-			if(Defines.MyProfile.user.charData[7].status != DataModels.CHAR_STATUS.COMIN)
+			if(Defines.MyProfile.user.charData[7].status != DataModels.CHAR_STATUS.STAT_WAITING)
 			{
-				Defines.MyProfile.user.charData[7].status = DataModels.CHAR_STATUS.COMIN;
+				Defines.MyProfile.user.charData[7].status = DataModels.CHAR_STATUS.STAT_WAITING;
 				nCamp = 7;
 				isChar = true;
 			}
@@ -414,6 +414,7 @@ public class ShopManager : MonoBehaviour
 	{
 		OwnerChat.text = "Welcome~";
 		BuyButton.SetActive(true);
+		SyncButton.SetActive(true);
 		QueryInventory();
 	}
 	

@@ -91,22 +91,22 @@ public class TaskObj : MonoBehaviour {
 	{
 		switch(task.task.taskType)
 		{
-		case DataModels.TASK_TYPE._Alchemy_:
+		case DataModels.TASK_TYPE.Alchemy:
 			iconSprite.spriteName = "alchemy";
 			break;
-		case DataModels.TASK_TYPE._COOK_:
+		case DataModels.TASK_TYPE.Cook:
 			iconSprite.spriteName = "cook";
 			break;
-		case DataModels.TASK_TYPE._FARMING_:
+		case DataModels.TASK_TYPE.Cultivation:
 			iconSprite.spriteName = "cultivation";
 			break;
-		case DataModels.TASK_TYPE._CONST_:
+		case DataModels.TASK_TYPE.Housework:
 			iconSprite.spriteName = "house";
 			break;
-		case DataModels.TASK_TYPE._GUARD_:
+		case DataModels.TASK_TYPE.Protection:
 			iconSprite.spriteName = "guard";
 			break;
-		case DataModels.TASK_TYPE._BUY_:
+		case DataModels.TASK_TYPE.Sales:
 			iconSprite.spriteName = "sell";
 			break;		
 		default:
@@ -157,22 +157,22 @@ public class TaskObj : MonoBehaviour {
 	{
 		switch(task.taskType)
 		{
-		case DataModels.TASK_TYPE._Alchemy_:
+		case DataModels.TASK_TYPE.Alchemy:
 			iconSprite.spriteName = "alchemy";
 			break;
-		case DataModels.TASK_TYPE._COOK_:
+		case DataModels.TASK_TYPE.Cook:
 			iconSprite.spriteName = "cook";
 			break;
-		case DataModels.TASK_TYPE._FARMING_:
+		case DataModels.TASK_TYPE.Cultivation:
 			iconSprite.spriteName = "cultivation";
 			break;
-		case DataModels.TASK_TYPE._CONST_:
+		case DataModels.TASK_TYPE.Housework:
 			iconSprite.spriteName = "house";
 			break;
-		case DataModels.TASK_TYPE._GUARD_:
+		case DataModels.TASK_TYPE.Protection:
 			iconSprite.spriteName = "guard";
 			break;
-		case DataModels.TASK_TYPE._BUY_:
+		case DataModels.TASK_TYPE.Sales:
 			iconSprite.spriteName = "sell";
 			break;		
 		default:

@@ -419,70 +419,54 @@ public class UICharInfo : MonoBehaviour
     {
         switch (type)
         {
-            case ABILITY_TYPE.NONE:
+            case ABILITY_TYPE.None:
                 {
                     return "Perk_icon";
                 }
 
-            case ABILITY_TYPE.ATTACK_SPEED_UP:
+            case ABILITY_TYPE.Cooldown:
                 {
                     return "Attack speed up";
                 }
 
-            case ABILITY_TYPE.ATTACK_RANGE_UP:
+            case ABILITY_TYPE.AddRange:
                 {
                     return "Range up";
                 }
-            case ABILITY_TYPE.STEALTH_FINDER:
+            case ABILITY_TYPE.ShowStealth:
                 {
                     return "Find";
                 }
 
-            case ABILITY_TYPE.EXPLOSION_RANGE_UP:
-            case ABILITY_TYPE.TORNADO_BIGGER:
-            case ABILITY_TYPE.BOMB_EFFECT_UP:
+            case ABILITY_TYPE.AddExplosion:
+            case ABILITY_TYPE.AddExpRange:
+            case ABILITY_TYPE.AddChanceExplosion:
                 {
                     return "Bomb range";
                 }
-            case ABILITY_TYPE.TRUE_DAMAGE:
-            case ABILITY_TYPE.BOSS_DMG_BONUS:
+            case ABILITY_TYPE.FDmgUpAdd:
+            case ABILITY_TYPE.FDmgConvrt:
                 {
                     return "True damage";
                 }
 
 
-            case ABILITY_TYPE.STUN_DURATION:
-            case ABILITY_TYPE.STUN_EFFECT_EXTEND:
-            case ABILITY_TYPE.FREEZE_EFFECT_UP:
-            case ABILITY_TYPE.FREEZE_EFFECT_TIME:
-            case ABILITY_TYPE.FREEZING_EXTEND:
-            case ABILITY_TYPE.FREEZE_INTERVAL_DOWN:
-            case ABILITY_TYPE.FREEZE_SUCCESSIVE_CHANCE:
+            case ABILITY_TYPE.AddStun:
+            case ABILITY_TYPE.AddSlow:
+            case ABILITY_TYPE.AddChanceStun:
+            case ABILITY_TYPE.AddChanceSlow:
                 {
                     return "CC";
                 }
 
-            case ABILITY_TYPE.TRAPPED_INIT_BLAST:
-            case ABILITY_TYPE.TRAPPED_INTERVAL:
-            case ABILITY_TYPE.EXPLOSIVE_SPARK_FIELD:
-            case ABILITY_TYPE.EXPLOSIVE_SPARK_SPIRIT:
+            case ABILITY_TYPE.AddCCTime:
                 {
                     return "CC time up";
                 }
 
-            case ABILITY_TYPE.DELUSION_FORMATION:
-            case ABILITY_TYPE.LIGHTNIG_MULTIFIRE:
-            case ABILITY_TYPE.TORNADO_MULTIFIRE:
-            case ABILITY_TYPE.SKY_POINTER_MULTIFIRE:
-            case ABILITY_TYPE.FREEZE_PLUS_SHOT:
-            case ABILITY_TYPE.VAPORIZER_PLUS_SHOT:
-            case ABILITY_TYPE.FIRE_POINTER_MULTIFIRE:
-                {
-                    return "Style change";
-                }
-            case ABILITY_TYPE.INTERVAL_DOWN:
-            case ABILITY_TYPE.INCREASEDAMAGE:
-            case ABILITY_TYPE.INITDAMAGE_UP:
+            case ABILITY_TYPE.PDmgAdd:
+            case ABILITY_TYPE.MDmgUpAdd:
+            case ABILITY_TYPE.AddChanceCritical:
                 {
                     return "Damage up";
                 }

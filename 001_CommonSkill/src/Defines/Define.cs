@@ -217,35 +217,35 @@ namespace Defines
 		{
 			CharInfo user1 = new CharInfo ();
 			user1.nID = 0;
-			user1.status = CHAR_STATUS.UNLOCKED;
+			user1.status = CHAR_STATUS.STAT_WAITING;
 			user.charData.Add (user1);
 			user1 = new CharInfo ();
 			user1.nID = 1;
-			user1.status = CHAR_STATUS.UNLOCKED;
+			user1.status = CHAR_STATUS.STAT_WAITING;
 			user.charData.Add (user1);
 			user1 = new CharInfo ();
 			user1.nID = 2;
-			user1.status = CHAR_STATUS.LOCKED;
+			user1.status = CHAR_STATUS.STAT_UNKNOWN;
 			user.charData.Add (user1);
 			user1 = new CharInfo ();
 			user1.nID = 3;
-			user1.status = CHAR_STATUS.LOCKED;
+			user1.status = CHAR_STATUS.STAT_UNKNOWN;
 			user.charData.Add (user1);
 			user1 = new CharInfo ();
 			user1.nID = 4;
-			user1.status = CHAR_STATUS.LOCKED;
+			user1.status = CHAR_STATUS.STAT_UNKNOWN;
 			user.charData.Add (user1);
 			user1 = new CharInfo ();
 			user1.nID = 5;
-			user1.status = CHAR_STATUS.LOCKED;
+			user1.status = CHAR_STATUS.STAT_UNKNOWN;
 			user.charData.Add (user1);
 			user1 = new CharInfo ();
 			user1.nID = 6;
-			user1.status = CHAR_STATUS.LOCKED;
+			user1.status = CHAR_STATUS.STAT_UNKNOWN;
 			user.charData.Add (user1);
 			user1 = new CharInfo ();
 			user1.nID = 7;
-			user1.status = CHAR_STATUS.LOCKED;
+			user1.status = CHAR_STATUS.STAT_UNKNOWN;
 			user.charData.Add (user1);
 		
 			for (int i = 0; i < 5; i++) {
@@ -307,6 +307,7 @@ namespace Defines
 
 				// Completion dates are kept as strings in the file and parsed into time after
 				// loading. A bad string throws.
+				if (user != null)
 				foreach (var data in user.assignedPerk) {
 					data.time = System.DateTime.Parse (data.strCompleteDate);
 				}
