@@ -45,6 +45,14 @@ public static partial class Scenes
 		monsters.mon [4].GetComponent<CMonster> ().m_armorType = ARMOR_TYPE.Physical;
 		EngineHost.RegisterResource ("Prefab/Manager/MonManager", monsters.gameObject);
 
+		// A character's line on the result: portrait, level and exp bar.
+		ResultCharInfo info = Obj ("CharStatus").AddComponent<ResultCharInfo> ();
+		info.portrait = Sprite ("Portrait", info.gameObject);
+		info.lvText = Label ("LvText", info.gameObject);
+		info.expBar = Obj ("ExpBar", info.gameObject).AddComponent<CHealthBar> ();
+		info.expBar.foreground = Sprite ("Fill", info.expBar.gameObject, "exp");
+		EngineHost.RegisterResource ("Prefab/UI/CharStatus", info.gameObject);
+
 		s_physicEffect = Obj ("PhysicEffect");
 		s_physicEffect.AddComponent<NcDontActive> ();
 		s_magicEffect = Obj ("MagicEffect");

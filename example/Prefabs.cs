@@ -92,17 +92,17 @@ public static partial class Scenes
 		};
 		for (int id = 0; id < 8; id++) {
 			PerkSet set = Obj ("PerkSet" + id).AddComponent<PerkSet> ();
-			Perk (set, id, 1, "Sharp edge", 100, ABILITY_TYPE.PDmgAdd, 5, ABILITY_TARGET.NormalSkill, 0, "Normal skill damage +5");
-			Perk (set, id, 2, "Quick hands", 200, ABILITY_TYPE.Cooldown, 0.1f, ABILITY_TARGET.NormalSkill, 0, "Normal skill cooldown -10%");
-			Perk (set, id, 3, "Long reach", 300, ABILITY_TYPE.AddRange, 50, ABILITY_TARGET.Both, 0, "Both skills' range +50");
-			Perk (set, id, 4, "Heavy blow", 150, ABILITY_TYPE.PDmgAdd, 10, ABILITY_TARGET.ActiveSkill, 0, "Active skill damage +10");
-			Perk (set, id, 5, "Fast recovery", 250, ABILITY_TYPE.Cooldown, 0.15f, ABILITY_TARGET.ActiveSkill, 0, "Active skill cooldown -15%");
-			Perk (set, id, 6, "Stunning strike", 350, ABILITY_TYPE.AddChanceStun, 0.1f, ABILITY_TARGET.NormalSkill, 0, "10% chance to stun");
-			Perk (set, id, 7, "Fast learner", 200, ABILITY_TYPE.ExpUp, 0.1f, ABILITY_TARGET.NormalSkill, 0, "Exp +10%");
-			Perk (set, id, 8, "Treasure hunter", 200, ABILITY_TYPE.GoldUp, 0.1f, ABILITY_TARGET.NormalSkill, 0, "Supplies +10%");
+			Perk (set, id, 1, "Sharp edge", 50, ABILITY_TYPE.PDmgAdd, 5, ABILITY_TARGET.NormalSkill, 0, "Normal skill damage +5");
+			Perk (set, id, 2, "Quick hands", 100, ABILITY_TYPE.Cooldown, 0.1f, ABILITY_TARGET.NormalSkill, 0, "Normal skill cooldown -10%");
+			Perk (set, id, 3, "Long reach", 150, ABILITY_TYPE.AddRange, 50, ABILITY_TARGET.Both, 0, "Both skills' range +50");
+			Perk (set, id, 4, "Heavy blow", 50, ABILITY_TYPE.PDmgAdd, 10, ABILITY_TARGET.ActiveSkill, 0, "Active skill damage +10");
+			Perk (set, id, 5, "Fast recovery", 100, ABILITY_TYPE.Cooldown, 0.15f, ABILITY_TARGET.ActiveSkill, 0, "Active skill cooldown -15%");
+			Perk (set, id, 6, "Stunning strike", 150, ABILITY_TYPE.AddChanceStun, 0.1f, ABILITY_TARGET.NormalSkill, 0, "10% chance to stun");
+			Perk (set, id, 7, "Fast learner", 80, ABILITY_TYPE.ExpUp, 0.1f, ABILITY_TARGET.NormalSkill, 0, "Exp +10%");
+			Perk (set, id, 8, "Treasure hunter", 80, ABILITY_TYPE.GoldUp, 0.1f, ABILITY_TARGET.NormalSkill, 0, "Supplies +10%");
 			var s = special [id];
 			if (s.name != null)
-				Perk (set, id, 9, s.name, 500, s.type, s.value, s.target, s.duration, s.desc);
+				Perk (set, id, 9, s.name, 200, s.type, s.value, s.target, s.duration, s.desc);
 			friends.PerkDatas.Add (set);
 			EngineHost.RegisterResource ("Prefab/PerkSet/" + id, set);
 		}

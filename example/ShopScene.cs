@@ -14,11 +14,11 @@ public static partial class Scenes
 		ShopItemAsset (2, "10002", Defines.ITEM_TYPE.CHAR, 7, "Farkas", 2.99f, "button_friend_007",
 			"Sword master", "A sword master of the white-fang clan.", "Strong blow", "Hits hard up close.");
 		ShopItemAsset (3, "10011", Defines.ITEM_TYPE.PIXIE, 2, "Fori", 0.99f, "button_pixie_004",
-			"Offence", "Makes you more offensive.", "Battle cry", "Friends hit harder.");
+			"Attack up", "Arrow damage +6", "Critical", "10% more critical hits");
 		ShopItemAsset (4, "10012", Defines.ITEM_TYPE.PIXIE, 4, "Mudi", 0.99f, "button_pixie_005",
-			"Fast arrows", "Faster arrows.", "Bombs", "More bombs.");
+			"Fast arrows", "Arrows fly 50% faster", "More bombs", "Bomb cooldown -20%");
 		ShopItemAsset (5, "10013", Defines.ITEM_TYPE.PIXIE, 5, "Frams", 0.99f, "button_pixie_001",
-			"Money", "Makes you more money.", "More arrows", "Shoots more arrows.");
+			"Money", "Supplies +20%", "More arrows", "Arrow cooldown -15%");
 	}
 
 	static void ShopItemAsset (int n, string productID, Defines.ITEM_TYPE type, int valueID, string name, float cost, string icon,

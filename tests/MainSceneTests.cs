@@ -67,8 +67,8 @@ public class MainSceneTests
 		Assert.Contains ("label Effect2: Arrows fly 30% slower", screen);
 		Assert.DoesNotContain ("label Dmg1", screen);
 
-		screen = Game.Steps ("click:OnSet", "click:OnBackToMain");
-		Assert.Contains ("label Notice: Wari with you!", screen);
+		Assert.Contains ("label Notice: Wari with you!", Game.Steps ("click:OnSet"));
+		Game.Steps ("click:OnBackToMain");
 		Assert.Equal (3, SavedUser ().SelectedPixieID);
 		Assert.Equal (GameObject.Find ("PixieInfo3").transform.position, GameObject.Find ("SelectMark").transform.position);
 		Assert.Empty (Host.Active<CPixie> ());
@@ -77,25 +77,27 @@ public class MainSceneTests
 	[Fact]
 	public void PerkTrainingSpendsGoldAndAPointAndChangesTheSkill ()
 	{
-		Game.Start ();
-		Game.Steps ("wait:4");
-		Assert.Contains ("label Notice: No available training!",
-			Game.Steps ("click:OnGoInfo", "click:OnCharInfoButton1", "click:OnPerkButton", "click:OnPerk1_1", "click:OnGet"));
+		string dir = Game.Start ();
+		string[] open = { "wait:4", "click:OnGoInfo", "click:OnCharInfoButton1", "click:OnPerkButton", "click:OnPerk1_1" };
+		Assert.Contains ("label Notice: No available training!", Game.Steps (open.Append ("click:OnGet").ToArray ()));
 		User.nMoney = 300;
 		User.charData [0].nAvailableTraining = 2;
-		string screen = Game.Steps ("click:OnPerk1_1", "click:OnGet", "wait:1.5", "click:OnSkillButton");
+		Defines.MyProfile.Save ();
+		Host.Start (dir);
+		Game.Steps (open);
+		string screen = Game.Steps ("click:OnGet", "wait:1.5", "click:OnSkillButton");
 		Assert.Contains ("label Notice: Perk gained.", screen);
-		Assert.Contains ("label Gold: 200", screen);
+		Assert.Contains ("label Gold: 250", screen);
 		Assert.Contains ("label Dmg1: 18", screen);
 		UserData saved = SavedUser ();
-		Assert.Equal (200, saved.nMoney);
+		Assert.Equal (250, saved.nMoney);
 		Assert.Equal (1, saved.charData [0].nAvailableTraining);
 		Assert.Equal (new[] { 1 }, saved.charData [0].obtainPerkList);
 	}
 
 	// Slots: 1-3 and 4-6 are chains (2 needs 1; 3 needs 1 and 2), 7-9 stand alone; Bardo has no slot 9.
 	[Theory]
-	[InlineData (1, "OnPerk1_1", "", 1, 50, "Not enough gold!")]
+	[InlineData (1, "OnPerk1_1", "", 1, 40, "Not enough gold!")]
 	[InlineData (1, "OnPerk1_1", "1", 1, 1000, "Already having this perk!")]
 	[InlineData (1, "OnPerk1_2", "", 1, 1000, "Can't train yet!")]
 	[InlineData (1, "OnPerk1_3", "2", 1, 1000, "Can't train yet!")]
@@ -171,9 +173,11 @@ public class MainSceneTests
 		Assert.Matches ("label Countdown: 0:5[0-9]", screen);
 		Assert.Single (SavedUser ().assignedTask);
 
-		// A second send of the same, now busy, worker is refused.
-		Game.Steps ("click:OnTaskInfo", "click:OnAssignChar1", "click:OnConfirmTask");
-		Assert.Single (User.assignedTask);
+		// A busy worker is not offered.
+		Game.Steps ("click:OnTaskInfo", "click:OnAssignChar1");
+		Assert.False (GameObject.Find ("Worker1").GetComponent<UIButton> ().isEnabled);
+		Assert.Null (GameObject.Find ("SendPopup"));
+		Game.Steps ("click:OnCloseTaskInfo");
 
 		// Time passes: the task is due.
 		User.assignedTask [0].strCompleteDate = DateTime.Now.AddSeconds (-1).ToString ();
@@ -186,5 +190,15 @@ public class MainSceneTests
 		UserData saved = SavedUser ();
 		Assert.Equal (10, saved.nSupplies);
 		Assert.Equal (CHAR_STATUS.STAT_WAITING, saved.charData [1].status);
+		CTaskManager board = Host.Active<CTaskManager> ().Single ();
+		Assert.True (board.charButton [0].GetComponent<UIButton> ().isEnabled);
+
+		// AssignTask refuses a busy worker and any past nMaxAssignableTask (2).
+		Assert.True (board.AssignTask (User.availableTask [0], 1));
+		Assert.False (board.AssignTask (User.availableTask [0], 1));
+		Assert.True (board.AssignTask (User.availableTask [0], 0));
+		User.charData [2].status = CHAR_STATUS.STAT_WAITING;
+		Assert.False (board.AssignTask (new TaskInfo (), 2));
+		Assert.Equal (2, User.assignedTask.Count);
 	}
 }

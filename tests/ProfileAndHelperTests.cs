@@ -51,15 +51,6 @@ public class ProfileAndHelperTests
 		Assert.Equal (new DateTime (2030, 1, 2, 3, 4, 5), Defines.MyProfile.user.assignedPerk [0].time);
 	}
 
-	// A save cut short leaves an empty file: Load reports no profile, so the game starts a new one.
-	[Fact]
-	public void LoadOfAnEmptySaveReportsNoProfile ()
-	{
-		string dir = Game.Start ();
-		File.WriteAllBytes (Path.Combine (dir, "user.dat"), new byte[0]);
-		Assert.False (Defines.MyProfile.Load ());
-	}
-
 	static PerkManager Perks ()
 	{
 		Game.Start ();

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using DataModels;
 using UnityEngine;
@@ -15,7 +14,7 @@ public class ShopTests
 	[Fact]
 	public void ShopListsItemsBuyIsUnpaidAndARecordedPurchaseSyncs ()
 	{
-		string dir = Game.Start ();
+		Game.Start ();
 		string screen = Game.Steps ("wait:10", "click:OnGoShop", "click:OnItem2", "wait:1");
 		Assert.Contains ("== scene: Shop", screen);
 		Assert.Contains ("label OwnerChat: Welcome~", screen);
@@ -27,11 +26,11 @@ public class ShopTests
 
 		screen = Game.Steps ("click:OnFairyTab", "click:OnItem3", "click:OnBuyItem", "wait:1");
 		Assert.Contains ("label ItemName: Frams", screen);
-		Assert.Contains ("label SkillDesc2: Shoots more arrows.", screen);
+		Assert.Contains ("label SkillDesc2: Arrow cooldown -15%", screen);
 		Assert.True (Shown ("OnItem3"));
 		Assert.DoesNotContain ("label Title:", screen);
 		Assert.Empty (Defines.MyProfile.user.havingPixieID);
-		Assert.False (File.Exists (Path.Combine (dir, "user.dat")));
+		Assert.Equal (CHAR_STATUS.STAT_UNKNOWN, Defines.MyProfile.user.charData [5].status);
 
 		Prime31.GoogleIAB.RecordPurchaseForTest ("10001");
 		screen = Game.Steps ("click:OnSync");

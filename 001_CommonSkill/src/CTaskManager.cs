@@ -444,10 +444,8 @@ public class CTaskManager : MonoBehaviour
 			// Index 0 is skipped, so charButton[i-1] matches charData[i].
 			for(int i=1; i<Defines.MyProfile.user.charData.Count; ++i)
 			{
-				if(Defines.MyProfile.user.charData[i].status != CHAR_STATUS.STAT_WAITING)
-				{
-					charButton[i-1].GetComponent<UIButton>().isEnabled = false;
-				}
+				// A worker back from a task can be sent again.
+				charButton[i-1].GetComponent<UIButton>().isEnabled = Defines.MyProfile.user.charData[i].status == CHAR_STATUS.STAT_WAITING;
 			}
 		}
 	}

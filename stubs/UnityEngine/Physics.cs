@@ -36,11 +36,8 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		public int value;
 		static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "ROAD", "MONSTER", "BULLET", "FRIEND", "TREASURE" };
 		public static int NameToLayer (string name) => string.IsNullOrEmpty (name) ? -1 : Array.IndexOf (s_names, name);
-		public static implicit operator int (LayerMask m) => m.value;
-		public static implicit operator LayerMask (int v) => new LayerMask { value = v };
 	}
 
 	public static class Physics

@@ -307,7 +307,6 @@ namespace Defines
 
 				// Completion dates are kept as strings in the file and parsed into time after
 				// loading. A bad string throws.
-				if (user != null)
 				foreach (var data in user.assignedPerk) {
 					data.time = System.DateTime.Parse (data.strCompleteDate);
 				}
