@@ -14,6 +14,12 @@ public static class Program
 			first = 2;
 		}
 		Host.Start (dataDir);
+		// As pressing play on the battle scene in the editor: that stage, no profile loaded (0 is the test stage).
+		if (args.Length >= first + 2 && args [first] == "--stage") {
+			Defines.MyProfile.nCurStage = int.Parse (args [first + 1]);
+			UnityEngine.EngineHost.LoadLevel (4);
+			first += 2;
+		}
 		for (int i = first; i < args.Length && !UnityEngine.EngineHost.Quit; i++) {
 			Console.Write (Host.Run (args [i]));
 		}

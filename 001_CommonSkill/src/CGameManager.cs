@@ -633,7 +633,7 @@ public class CGameManager : MonoBehaviour
             int fps = (int)(1 / Time.deltaTime);
             if (m_fps != fps)
             {
-                fpsLabel.GetComponent<UILabel>().text = "Fps: " + m_fps.ToString();
+                fpsLabel.GetComponent<UILabel>().text = "Fps: " + fps.ToString();
             }
             m_fps = fps;
         }
@@ -1578,7 +1578,6 @@ public class CGameManager : MonoBehaviour
                 {
                     m_StealthFinder.Add(m_pDeploying);
                 }
-                m_pDeploying.GetComponent<CFriend>().Init(this, charInfo.nLv);
                 m_pDeploying.GetComponent<CFriend>().bPause = false;
                 m_pDeploying = null;
 

@@ -1209,8 +1209,8 @@ public class CMonster : MonoBehaviour
 		}
 		
 		m_nCurHp = 0;
-        // This test is always true, so Die runs its full sequence on every call.
-        if (m_state != Defines.MON_STATE.Dying || m_state != Defines.MON_STATE.Dead)
+        // A monster already dying (a killing hit that also carries a kill chance) dies only once.
+        if (m_state != Defines.MON_STATE.Dying && m_state != Defines.MON_STATE.Dead)
         {
             if (m_bCarrying)
             {
