@@ -221,6 +221,24 @@ public class BattleSkillTests
 		Assert.Single (EngineHost.Log, l => l.Contains ("GoblinDie"));
 	}
 
+	/// <summary>An attack aura perk: a hit lends the friends around the target +12 damage until the aura runs out.</summary>
+	[Fact]
+	public void AnAuraPerkLendsTheFriendsAroundTheTargetItsBonusUntilItRunsOut ()
+	{
+		Battle (4);
+		Host.Wait (17);
+		CMonster goblin = Host.Active<CMonster> ().First ();
+		CFriend tify = Friend (0);
+		tify.GetPerkAbility (new PerkEffect { effect = ABILITY_TYPE.AddAtkAura, target = ABILITY_TARGET.NormalSkill }, false);
+		int dmg = tify.m_normalSkill.m_nDmg;
+		Host.Run ("tap:" + (goblin.transform.position.x - 60) + ",360");
+		while (goblin.m_nCurHp == 50)
+			Host.Wait (0.1f);
+		Assert.Equal (dmg + 12, tify.m_normalSkill.m_nDmg);
+		Host.Wait (1.2f);
+		Assert.Equal (dmg, tify.m_normalSkill.m_nDmg);
+	}
+
 	// ---- skill rules ----
 
 	/// <summary>A perk or pixie effect aimed at the normal skill, the active one, or both (where the effect reaches both).</summary>

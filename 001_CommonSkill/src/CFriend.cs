@@ -580,6 +580,7 @@ public class CFriend : MonoBehaviour
 				cooldownObj.SetActive(false);
 		}
 		m_state.Update();
+		ProcessAura();
 		// Automatic firing only happens in GAME_MODE.
 		if (mode != PLAY_MODE.GAME_MODE)
 		{

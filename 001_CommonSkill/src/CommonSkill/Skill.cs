@@ -269,17 +269,15 @@ public class CSkill
 				target.GetComponent<CMonster> ().GetAura (aura);
 			}
 
-			// A monster aura goes only to the hit target. A friend aura spreads the per-shot list
-			// to every friend within skill range of the target.
+			// A monster aura goes only to the hit target. A friend aura spreads to every friend
+			// within skill range of the target.
 			if (m_onHit.m_type != AURA_TYPE.AURA_NONE && m_onHit.m_targetType == TARGET_TYPE.TYPE_MONSTER) {
 				target.GetComponent<CMonster> ().GetAura (m_onHit);
 			} else if (m_onHit.m_targetType == TARGET_TYPE.TYPE_FRIEND) {
 				List<GameObject> objs = new List<GameObject> ();
 				m_gm.GetFriendInRadius (target.transform.position, m_fSkillRange, ref objs);
 				foreach (var obj in objs) {
-					foreach (var aura in m_listOnHit) {
-						obj.GetComponent<CFriend> ().GetAura (aura);
-					}
+					obj.GetComponent<CFriend> ().GetAura (m_onHit);
 				}
 			}
 		}
@@ -299,9 +297,7 @@ public class CSkill
 				List<GameObject> objs = new List<GameObject> ();
 				m_gm.GetFriendInRadius (target.transform.position, m_fSkillRange, ref objs);
 				foreach (var obj in objs) {
-					foreach (var aura in m_listOnHit) {
-						obj.GetComponent<CFriend> ().GetAura (aura);
-					}
+					obj.GetComponent<CFriend> ().GetAura (m_onHit);
 				}
 			}
 		}
