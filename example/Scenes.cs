@@ -81,4 +81,19 @@ public static partial class Scenes
 		sound.clip = Clip (name);
 		return sound;
 	}
+
+	/// <summary>The NoticePopup (title, contents, portrait, OK button) that the stage select and the shop pop.</summary>
+	public static NoticePopup Notice (GameObject ui)
+	{
+		GameObject popupObj = Obj ("NoticePopup", ui, 640, 360);
+		popupObj.AddComponent<UIPanel> ();
+		NoticePopup popup = popupObj.AddComponent<NoticePopup> ();
+		popup.TitleText = Label ("Title", popupObj);
+		popup.ContentText = Label ("Content", popupObj);
+		popup.ContentText2 = Label ("Content2", popupObj);
+		popup.sprite = Sprite ("Portrait", popupObj);
+		popup.sound = Clip ("popup");
+		Button ("OkButton", popupObj, popupObj, "OnOk");
+		return popup;
+	}
 }

@@ -10,15 +10,7 @@ public static partial class Scenes
 	static partial void SelectStage ()
 	{
 		GameObject ui = Obj ("UI Root");
-		GameObject popupObj = Obj ("NoticePopup", ui, 640, 360);
-		popupObj.AddComponent<UIPanel> ();
-		NoticePopup popup = popupObj.AddComponent<NoticePopup> ();
-		popup.TitleText = Label ("Title", popupObj);
-		popup.ContentText = Label ("Content", popupObj);
-		popup.ContentText2 = Label ("Content2", popupObj);
-		popup.sprite = Sprite ("Portrait", popupObj);
-		popup.sound = Clip ("popup");
-		Button ("OkButton", popupObj, popupObj, "OnOk");
+		NoticePopup popup = Notice (ui);
 
 		GameObject managerObj = Obj ("StageSelectManager", ui);
 		StageSelectManager manager = managerObj.AddComponent<StageSelectManager> ();

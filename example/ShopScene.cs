@@ -43,15 +43,7 @@ public static partial class Scenes
 	{
 		GameObject ui = Obj ("UI Root");
 		// The popup comes first, so it has hidden itself before the shop's billing answer may pop it.
-		GameObject popupObj = Obj ("NoticePopup", ui, 640, 360);
-		popupObj.AddComponent<UIPanel> ();
-		NoticePopup popup = popupObj.AddComponent<NoticePopup> ();
-		popup.TitleText = Label ("Title", popupObj);
-		popup.ContentText = Label ("Content", popupObj);
-		popup.ContentText2 = Label ("Content2", popupObj);
-		popup.sprite = Sprite ("Portrait", popupObj);
-		popup.sound = Clip ("popup");
-		Button ("OkButton", popupObj, popupObj, "OnOk");
+		NoticePopup popup = Notice (ui);
 
 		GameObject managerObj = Obj ("ShopManager", ui);
 		ShopManager shop = managerObj.AddComponent<ShopManager> ();
