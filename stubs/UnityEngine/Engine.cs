@@ -235,7 +235,7 @@ namespace UnityEngine
 		{
 			for (Type t = type; t != null && t != typeof (object) && t != typeof (Object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields (BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if ((f.Attributes & FieldAttributes.NotSerialized) == 0) yield return f;
+					if (!f.IsDefined (typeof (NonSerializedAttribute), false)) yield return f;
 		}
 
 		// Unity's serializer never leaves a serialized class, array or list field null.
