@@ -125,7 +125,7 @@ public static class Host
 			foreach (var label in o.GetComponents<UILabel> ())
 				sb.AppendLine ("label " + o.name + ": " + label.text);
 			foreach (var sprite in o.GetComponents<UISprite> ())
-				sb.AppendLine ("sprite " + o.name + ": " + sprite.spriteName + " alpha " + F (sprite.alpha));
+				sb.AppendLine ("sprite " + o.name + ": " + sprite.spriteName + " alpha " + F (sprite.alpha) + Tint (sprite.color));
 			foreach (var slider in o.GetComponents<UISlider> ())
 				sb.AppendLine ("slider " + o.name + ": " + F (slider.sliderValue));
 			if (o.tag != "Untagged")
@@ -135,6 +135,12 @@ public static class Host
 			sb.AppendLine ("log: " + line);
 		EngineHost.Log.Clear ();
 		return sb.ToString ();
+	}
+
+	/// <summary>A sprite's colour where it is not white (the perk icons: owned, trainable, blocked).</summary>
+	static string Tint (Color c)
+	{
+		return c.r == 1 && c.g == 1 && c.b == 1 ? "" : " color " + F (c.r) + "," + F (c.g) + "," + F (c.b);
 	}
 
 	static Vector3 Point (string xy)

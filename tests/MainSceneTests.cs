@@ -29,6 +29,8 @@ public class MainSceneTests
 	{
 		Game.Start ();
 		Game.Steps ("wait:4");
+		// Had after the menu placed her: the perk page shows it, her skill numbers stay.
+		User.charData [0].obtainPerkList.Add (1);
 		GameObject tify = Host.Active<CFriend> ().First ().gameObject;
 		Vector3 place = tify.transform.position;
 		string screen = Game.Steps ("click:OnGoInfo", "click:OnCharInfoButton1");
@@ -41,12 +43,12 @@ public class MainSceneTests
 			new[] { "SkillName2", "Dmg2", "DmgType2", "CoolTime2", "Range2" }.Select (Text));
 		Assert.NotEqual (place, tify.transform.position);
 
-		User.charData [0].obtainPerkList.Add (1);
-		Assert.Contains ("sprite PerkIcon: Range up", Game.Steps ("click:OnPerkButton", "click:OnPerk1_3"));
-		Game.Steps ("click:OnBack", "wait:0.5");
+		Game.Steps ("click:OnPerkButton");
 		Assert.Equal ("0", Text ("TrainingPoints"));
 		Color w = Color.white, r = Color.red, g = Color.green;
 		Assert.Equal (new[] { w, g, r, g, r, r, g, g, g }, Host.Active<UICharInfo> ().Single ().PerkList.Select (s => s.color));
+		Assert.Contains ("sprite PerkIcon: Range up", Game.Steps ("click:OnPerk1_3"));
+		Game.Steps ("click:OnBack", "wait:0.5");
 
 		Game.Steps ("click:OnBackToMain");
 		Assert.Equal (place, tify.transform.position);
@@ -133,10 +135,12 @@ public class MainSceneTests
 		Assert.Contains ("label Time: estimated time : 1 min", screen);
 		Assert.Contains ("label Reward: Rewards : 10 supplies", screen);
 
-		string[] names = User.availableTask.Select (t => t.taskName).ToArray ();
+		for (int i = 0; i < 3; i++)
+			User.availableTask [i].taskName = "saved" + i;
+		Defines.MyProfile.Save ();
 		Host.Start (dir);
 		Game.Steps ("wait:4", "click:OnTaskMenu");
-		Assert.Equal (names, Host.Active<TaskObj> ().Select (t => t.taskInfo.taskName));
+		Assert.Equal (new[] { "saved0", "saved1", "saved2" }, Host.Active<TaskObj> ().Select (t => t.taskInfo.taskName));
 	}
 
 	// The board had old0..old2 and its last batch was made minutes ago; one batch is due every 10 minutes, at most 3.
@@ -196,9 +200,10 @@ public class MainSceneTests
 		// AssignTask refuses a busy worker and any past nMaxAssignableTask (2).
 		Assert.True (board.AssignTask (User.availableTask [0], 1));
 		Assert.False (board.AssignTask (User.availableTask [0], 1));
-		Assert.True (board.AssignTask (User.availableTask [0], 0));
 		User.charData [2].status = CHAR_STATUS.STAT_WAITING;
-		Assert.False (board.AssignTask (new TaskInfo (), 2));
+		User.charData [3].status = CHAR_STATUS.STAT_WAITING;
+		Assert.True (board.AssignTask (User.availableTask [0], 2));
+		Assert.False (board.AssignTask (new TaskInfo (), 3));
 		Assert.Equal (2, User.assignedTask.Count);
 	}
 }
