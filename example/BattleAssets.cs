@@ -91,7 +91,7 @@ public static partial class Scenes
 		treasure.AddComponent<CTreasure> ();
 		map.m_treasure = treasure;
 		map.m_path1 = new[] {
-			Path (go, "Path1", 1250, 360, 150, 360),
+			Path (go, "Path1", 1250, 360, 700, 360, 150, 360),
 			Path (go, "Path2", 1250, 620, 700, 620, 700, 360, 150, 360),
 		};
 		Road (go, "Road1", 700, 360, 1160, 60);

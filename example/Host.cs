@@ -122,7 +122,7 @@ public static class Host
 		var sb = new StringBuilder ();
 		sb.AppendLine ("== scene: " + EngineHost.SceneName);
 		foreach (var o in EngineHost.SceneObjects ().Where (o => o.activeInHierarchy).ToList ()) {
-			foreach (var label in o.GetComponents<UILabel> ())
+			foreach (var label in o.GetComponents<UILabel> ().Where (l => l.alpha > 0))
 				sb.AppendLine ("label " + o.name + ": " + label.text);
 			foreach (var sprite in o.GetComponents<UISprite> ())
 				sb.AppendLine ("sprite " + o.name + ": " + sprite.spriteName + " alpha " + F (sprite.alpha) + Tint (sprite.color));

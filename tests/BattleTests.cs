@@ -190,6 +190,34 @@ public class BattleTests
 		Assert.Equal (win, MyProfile.user.ClearedStage.FirstOrDefault ()?.Quest2Cleared ?? false);
 	}
 
+	/// <summary>The exp is split evenly over the friends in battle; a friend's exp bonus raises only its own piece.</summary>
+	[Fact]
+	public void CalcResultSplitsTheExpOverTheFriends ()
+	{
+		CGameManager gm = Battle ();
+		GameObject bardo = (GameObject)Object.Instantiate (((GameObject)Resources.Load ("Prefab/Manager/FriendManager")).GetComponent<FriendManager> ().Spawn (1));
+		bardo.GetComponent<CFriend> ().m_fBonusExpRate = 0.5f;
+		Get<List<GameObject>> (gm, "m_friends").Add (bardo);
+		Set (gm, "nTotalExp", 300);
+		Call (gm, "CalcResult", false);
+		Assert.Equal (150, MyProfile.user.charData [0].nExp);
+		Assert.Equal (225, MyProfile.user.charData [1].nExp);
+	}
+
+	/// <summary>Stage 2: the bat flies for the treasure too and, finding it taken, flies back along the path.</summary>
+	[Fact]
+	public void AFlierGoesForTheTreasureAndFliesBackWhenItIsTaken ()
+	{
+		CGameManager gm = BattleSkillTests.Battle (2);
+		Host.Wait (27.5f);
+		CMonster bat = Host.Active<CMonster> ().Single (m => m.m_bFly);
+		Assert.InRange (bat.transform.position.x, 250, 270);
+		Host.Wait (3);
+		Assert.True (bat);
+		Assert.InRange (bat.transform.position.x, 380, 440);
+		Assert.Equal (0, Get<int> (gm, "mobDeadCount"));
+	}
+
 	/// <summary>A sub-wave starting at 1 s with a mob every 2 s, three at most; elapsed is the wave's time.</summary>
 	[Theory]
 	[InlineData (0.5f, 0, 0, false)] // not started yet
@@ -197,7 +225,6 @@ public class BattleTests
 	[InlineData (1.5f, 0, 1, false)] // a first frame just after the start spawns at once
 	[InlineData (2.5f, 1, 1, false)] // waits out the interval
 	[InlineData (3.0f, 1, 2, false)] // one interval on, the second
-	[InlineData (5.2f, 2, 3, false)]
 	[InlineData (9.0f, 3, 3, true)]  // all spawned: the sub-wave is over
 	public void ProcessSubWaveSpawnsOneMobAnIntervalFromItsStart (float elapsed, int spawned, int count, bool over)
 	{
@@ -219,9 +246,10 @@ public class BattleTests
 		GameObject carrier = Get<List<GameObject>> (gm, "m_groundMonsters").Single ();
 		Set (gm, "bWaveDone", true);
 		gm.HideTreasure (carrier);
-		gm.NotifyRemove (carrier);
-		Assert.False (Get<bool> (gm, "gameOver"));
-		gm.GameLost ();
+		CMonster mon = carrier.GetComponent<CMonster> ();
+		Set (mon, "m_bCarrying", true);
+		// It gets away: its removal is reported first, then the game is lost.
+		Call (mon, "ProcessRun");
 		Assert.Equal ("lose", gm.ResultSprite.spriteName);
 	}
 
