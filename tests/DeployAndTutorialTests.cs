@@ -68,10 +68,10 @@ public class DeployAndTutorialTests
 		Assert.Contains ("label GuideText: Protect the treasure!", Host.Show ());
 		Assert.Equal (new Vector3 (260, 360, 0), Guide ("Pointer").transform.position);
 		CMonster goblin = Host.Active<CMonster> ().Single ();
-		Assert.False (Moves (goblin));
 		// Too soon to end; once read, a tap ends it and the battle goes on.
 		Game.Steps ("tap:1000,100");
 		Assert.NotNull (Guide ("GuideText"));
+		Assert.False (Moves (goblin));
 		Game.Steps ("wait:0.5", "tap:1000,100");
 		Assert.Null (Guide ("GuideText"));
 		Assert.True (Moves (goblin));
@@ -111,7 +111,7 @@ public class DeployAndTutorialTests
 		Assert.Equal (gm.FriendButton.transform.position, Guide ("Pointer").transform.position);
 		Assert.Contains ("label GuideText: Choose a friend to deploy.", Game.Steps ("tap:1200,80", "click:OnSpawnFriend"));
 		Assert.NotNull (Guide ("Pointer"));
-		string screen = Game.Steps ("click:OnPushDeploy1", "wait:1.5");
+		string screen = Game.Steps ("click:OnPushDeploy1", "wait:1");
 		Assert.Contains ("label GuideText: Drag your friend off the road, then confirm.", screen);
 		Assert.Null (Guide ("Pointer"));
 		screen = Game.Steps ("drag:100,100:500,200", "click:OnConfirmDeploy");

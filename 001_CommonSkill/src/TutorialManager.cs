@@ -9,7 +9,7 @@ public class TutorialManager : MonoBehaviour {
 	public UILabel guideText;
 	public GameObject pointer;
 	public GameObject target;
-	public float fReadTime = 1.0f;
+	public float fReadTime = 0.5f;
 
 	float m_fStartTime;
 
