@@ -112,7 +112,7 @@ public static partial class Scenes
 		pixies.Pixies = new[] {
 			Pixie (1, "Lumi", "Stun", ABILITY_TYPE.AddChanceStun, 0.1f, "10% chance that an arrow stuns", "", ABILITY_TYPE.None, 0, ""),
 			Pixie (2, "Fori", "Attack up", ABILITY_TYPE.PDmgAdd, 6, "Arrow damage +6", "Critical", ABILITY_TYPE.AddChanceCritical, 0.1f, "10% more critical hits"),
-			Pixie (3, "Wari", "Slow", ABILITY_TYPE.AddChanceSlow, 0.2f, "20% chance that an arrow slows", "Slow arrows", ABILITY_TYPE.ChangeBulletSpeed, -0.3f, "Arrows fly 30% slower"),
+			Pixie (3, "Wari", "Slow", ABILITY_TYPE.AddChanceSlow, 0.2f, "20% chance that an arrow slows", "Sharp arrows", ABILITY_TYPE.PDmgAdd, 4, "Arrow damage +4"),
 			Pixie (4, "Mudi", "Fast arrows", ABILITY_TYPE.ChangeBulletSpeed, 0.5f, "Arrows fly 50% faster", "More bombs", ABILITY_TYPE.Cooldown, 0.2f, "Bomb cooldown -20%", ABILITY_TARGET.ActiveSkill),
 			Pixie (5, "Frams", "Money", ABILITY_TYPE.GoldUp, 0.2f, "Supplies +20%", "More arrows", ABILITY_TYPE.Cooldown, 0.15f, "Arrow cooldown -15%"),
 		};

@@ -331,17 +331,16 @@ public class BattleSkillTests
 		CPixie wari = Host.Active<CPixie> ().Single ();
 		Assert.Equal (new Vector3 (164, 393, -2), wari.transform.position);
 		CFriend tify = Friend (0);
-		// Wari: 20% chance that an arrow slows, and arrows 30% slower (a slowdown the bullet never applies).
+		// Wari: 20% chance that an arrow slows, and arrow damage +4.
 		CChanceEffect slow = tify.m_normalSkill.m_listChance.Single ();
 		Assert.True (slow.byPixie && slow.type == CHANCE_TYPE.Chance_Slow);
-		Assert.Equal (-0.3f, tify.m_normalSkill.m_fBulletSpeedMod);
 		Host.Wait (17);
 		CMonster goblin = Host.Active<CMonster> ().First ();
 		slow.fChance = 1;
 		Host.Run ("tap:" + (goblin.transform.position.x - 60) + ",360");
 		Assert.True (wari.GetComponent<BoneAnimation> ().IsPlaying ("Skill"));
 		Host.Wait (1);
-		Assert.Equal (50 - 13, goblin.m_nCurHp);
+		Assert.Equal (50 - 13 - 4, goblin.m_nCurHp);
 		Assert.Equal (0.4f, Get<float> (goblin, "m_fSpeedMod"), 3);
 	}
 

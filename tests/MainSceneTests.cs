@@ -66,7 +66,7 @@ public class MainSceneTests
 		Assert.Contains ("label Name: Wari", screen);
 		Assert.Contains ("label SkillName1: Slow", screen);
 		Assert.Contains ("label Effect1: 20% chance that an arrow slows", screen);
-		Assert.Contains ("label Effect2: Arrows fly 30% slower", screen);
+		Assert.Contains ("label Effect2: Arrow damage +4", screen);
 		Assert.DoesNotContain ("label Dmg1", screen);
 
 		Assert.Contains ("label Notice: Wari with you!", Game.Steps ("click:OnSet"));

@@ -98,10 +98,10 @@ public class ProfileAndHelperTests
 		Game.Start ();
 		GameObject effect = new GameObject ("effect");
 		GameObject link = new GameObject ("link");
-		EffectScriptSample linked = link.AddComponent<EffectScriptSample> ();
+		SpeedProbe linked = link.AddComponent<SpeedProbe> ();
 		NcDetachObject.Create (effect, link);
 		NsEffectManager.AdjustSpeedRuntime (effect, 0.5f);
-		Assert.Equal (0.5f, linked.m_fEffectSpeedRate);
+		Assert.Equal (0.5f, linked.rate);
 		NsEffectManager.SetActiveRecursively (effect, false);
 		Assert.False (link.activeSelf);
 		NsEffectManager.SetActiveRecursively (effect, true);
@@ -115,5 +115,16 @@ public class ProfileAndHelperTests
 		gone.SetActive (true);
 		EngineHost.Frame ();
 		Assert.DoesNotContain (gone, EngineHost.SceneObjects ());
+	}
+}
+
+/// <summary>An effect on the linked object that records the speed rate handed on to it.</summary>
+public class SpeedProbe : NcEffectBehaviour
+{
+	public float rate = 1;
+
+	public override void OnUpdateEffectSpeed (float fSpeedRate, bool bRuntime)
+	{
+		rate = fSpeedRate;
 	}
 }

@@ -24,7 +24,12 @@ public class ShopTests
 		Assert.Equal (GameObject.Find ("Pos2").transform.position, GameObject.Find ("SelectIndicator").transform.position);
 		Assert.False (Shown ("OnItem3"));
 
+		string refused = null;
+		System.Action<string> failed = e => refused = e;
+		Prime31.GoogleIABManager.purchaseFailedEvent += failed;
 		screen = Game.Steps ("click:OnFairyTab", "click:OnItem3", "click:OnBuyItem", "wait:1");
+		Prime31.GoogleIABManager.purchaseFailedEvent -= failed;
+		Assert.Contains ("10013", refused);
 		Assert.Contains ("label ItemName: Frams", screen);
 		Assert.Contains ("label SkillDesc2: Arrow cooldown -15%", screen);
 		Assert.True (Shown ("OnItem3"));
@@ -41,12 +46,12 @@ public class ShopTests
 		Assert.False (Shown ("OnItem1"));
 		Assert.True (Shown ("OnItem2"));
 
-		// A purchase already had unlocks nothing more and pops nothing.
 		Prime31.GoogleIAB.RecordPurchaseForTest ("10011");
 		screen = Game.Steps ("click:OnSync");
 		Assert.Contains ("label Title: New pixie join you!", screen);
 		Assert.Contains ("label Content: This is your first pixie.", screen);
 		Assert.Equal (new[] { 2 }, Defines.MyProfile.user.havingPixieID);
+		// A purchase already had unlocks nothing more and pops nothing.
 		screen = Game.Steps ("click:OnOk", "wait:1", "click:OnSync");
 		Assert.DoesNotContain ("label Title:", screen);
 

@@ -4,9 +4,6 @@ using UnityEngine;
 
 public class NcEffectBehaviour : MonoBehaviour
 {
-	/// <summary>The speed rate the manager last passed to this effect (1 = normal).</summary>
-	public float m_fEffectSpeedRate = 1f;
-
 	public virtual void OnUpdateEffectSpeed (float fSpeedRate, bool bRuntime) { }
 
 	public virtual void OnSetActiveRecursively (bool bActive) { }
@@ -18,10 +15,7 @@ public static class NsEffectManager
 	public static void AdjustSpeedRuntime (GameObject target, float fSpeedRate)
 	{
 		foreach (NcEffectBehaviour effect in target.GetComponentsInChildren<NcEffectBehaviour>(true))
-		{
-			effect.m_fEffectSpeedRate = fSpeedRate;
 			effect.OnUpdateEffectSpeed(fSpeedRate, true);
-		}
 	}
 
 	/// <summary>Tells every effect component below the object, then sets the object and all its children active or inactive.</summary>
