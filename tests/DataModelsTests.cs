@@ -36,12 +36,11 @@ public class DataModelsTests
 	[Fact]
 	public void AddExpLevelsUpAcrossThresholdsAndKeepsTheRemainder ()
 	{
+		// Thresholds: 392 exp at level 1, 417 at level 2.
 		var info = new CharInfo ();
-		int first = info.GetNextExp (1);
-		int second = new CharInfo { nLv = 2 }.GetNextExp (2);
 
-		Assert.Equal (0, info.AddExp (first - 1));
-		Assert.Equal (2, info.AddExp (1 + second + 5));
+		Assert.Equal (0, info.AddExp (391));
+		Assert.Equal (2, info.AddExp (1 + 417 + 5));
 		Assert.Equal (3, info.nLv);
 		Assert.Equal (5, info.nExp);
 	}

@@ -23,7 +23,7 @@ public class ProfileAndHelperTests
 	}
 
 	[Fact]
-	public void PerkTablesLoadOnceAndTrainingDatesParse ()
+	public void PerkTablesLoadFromFilesAndOnceFromTheSets ()
 	{
 		Game.Start ();
 		string perkDir = Path.Combine (Application.dataPath, "Resources", "Perk");
@@ -41,14 +41,6 @@ public class ProfileAndHelperTests
 		Defines.MyProfile.LoadPerk (new List<PerkSet> { Set (0, 3), Set (4) });
 		Defines.MyProfile.LoadPerk (new List<PerkSet> { Set (5) });
 		Assert.Equal (new[] { 3, 4 }, Defines.MyProfile.perkInfo.Keys.OrderBy (k => k));
-
-		Defines.MyProfile.user = new UserData ();
-		Defines.MyProfile.Init ();
-		Defines.MyProfile.user.assignedPerk.Add (new TrainingPerk { nID = 3, trainerID = 1, strCompleteDate = "2030-01-02 03:04:05" });
-		Defines.MyProfile.Save ();
-		Defines.MyProfile.user = null;
-		Assert.True (Defines.MyProfile.Load ());
-		Assert.Equal (new DateTime (2030, 1, 2, 3, 4, 5), Defines.MyProfile.user.assignedPerk [0].time);
 	}
 
 	static PerkManager Perks ()

@@ -13,6 +13,9 @@ namespace UnityEngine
 		public const float FrameTime = 1f / 30f;
 		public static void Reset ()
 		{
+			// The old run ends as a quitting player does: its objects get OnDestroy.
+			foreach (GameObject g in Eng.scene.Where (g => g.transform.m_parent == null).ToList ())
+				Eng.DestroyNow (g);
 			Eng.scene.Clear (); Eng.assets.Clear (); Eng.scenes.Clear (); Eng.resources.Clear (); Eng.destroyQueue.Clear ();
 			Eng.log.Clear (); Eng.pendingLevel = -1; Eng.sceneName = ""; Eng.loadedLevel = -1; Eng.quit = false; Eng.building = Eng.assetMode = false;
 			Time.Reset (); Input.Reset (); PlayerPrefs.Reset (); Physics.Reset ();
