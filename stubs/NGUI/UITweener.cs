@@ -4,7 +4,7 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Method { Linear, EaseIn, EaseOut, EaseInOut, BounceIn }
+	public enum Method { Linear, EaseInOut, BounceIn }
 
 	public Method method = Method.Linear;
 	public float duration = 1f;
@@ -21,23 +21,9 @@ public abstract class UITweener : MonoBehaviour
 
 	void Sample (float f)
 	{
-		const float pi2 = Mathf.PI * 2f;
-		switch (method)
-		{
-			case Method.EaseIn: f = 1f - Mathf.Sin(0.5f * Mathf.PI * (1f - f)); break;
-			case Method.EaseOut: f = Mathf.Sin(0.5f * Mathf.PI * f); break;
-			case Method.EaseInOut: f = f - Mathf.Sin(f * pi2) / pi2; break;
-			case Method.BounceIn: f = 1f - BounceOut(1f - f); break;
-		}
+		if (method == Method.EaseInOut) f = f * f * (3f - 2f * f);
+		else if (method == Method.BounceIn) f = f * f * Mathf.Abs(Mathf.Sin(Mathf.PI * (3f * f + 0.5f)));
 		OnUpdate(f);
-	}
-
-	static float BounceOut (float f)
-	{
-		if (f < 1f / 2.75f) return 7.5625f * f * f;
-		if (f < 2f / 2.75f) { f -= 1.5f / 2.75f; return 7.5625f * f * f + 0.75f; }
-		if (f < 2.5f / 2.75f) { f -= 2.25f / 2.75f; return 7.5625f * f * f + 0.9375f; }
-		f -= 2.625f / 2.75f; return 7.5625f * f * f + 0.984375f;
 	}
 
 	/// <summary>Applies the value at the eased factor (0 = from, 1 = to).</summary>

@@ -29,7 +29,7 @@ public class UIPanel : MonoBehaviour
 
 public class UIButton : MonoBehaviour
 {
-	public Color hover = new Color(225f / 255f, 200f / 255f, 150f / 255f, 1f);
+	public Color hover = Color.yellow;
 	/// <summary>A button that is not enabled takes no clicks (NGUI turns its collider off); disabling the component does not stop them.</summary>
 	public bool isEnabled { get; set; } = true;
 }
@@ -53,7 +53,7 @@ public class UISlider : MonoBehaviour
 {
 	public Transform foreground;
 	public GameObject eventReceiver;
-	public string functionName = "OnSliderChange";
+	public string functionName;
 	float mValue = 1f;
 
 	/// <summary>Setting it from code sends functionName(value) to eventReceiver when the value changes.</summary>

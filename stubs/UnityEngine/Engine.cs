@@ -76,7 +76,7 @@ namespace UnityEngine
 			object[] args = null;
 			if (ps.Length == 1) {
 				Type pt = ps[0].ParameterType;
-				if (arg != null && !pt.IsInstanceOfType (arg)) { Debug.LogError ("Failed to call function " + name + " of class " + mb.GetType ().Name + ": wrong argument"); return true; }
+				if (arg != null && !pt.IsInstanceOfType (arg)) { Debug.LogError (mb.GetType ().Name + "." + name + ": argument of the wrong type"); return true; }
 				args = new[] { arg ?? (pt.IsValueType ? Activator.CreateInstance (pt) : null) };
 			}
 			try {
@@ -204,7 +204,7 @@ namespace UnityEngine
 		// ---- scenes ----
 		internal static void DoLoad (int index)
 		{
-			if (index < 0 || index >= scenes.Count) { Debug.LogError ("Level " + index + " couldn't be loaded"); return; }
+			if (index < 0 || index >= scenes.Count) { Debug.LogError ("no scene number " + index); return; }
 			foreach (GameObject g in scene.ToList ())
 				if (!g.m_destroyed && g.transform.m_parent == null && !g.m_keep) DestroyNow (g);
 			destroyQueue.RemoveAll (d => d.obj.m_destroyed);
@@ -263,7 +263,7 @@ namespace UnityEngine
 
 		internal static Object Instantiate (Object original, Vector3? pos, Quaternion? rot)
 		{
-			if (original is null) throw new ArgumentException ("The Object you want to instantiate is null.");
+			if (original is null) throw new ArgumentException ("nothing to copy");
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
 			var map = new Dictionary<object, object> (ReferenceEqualityComparer.Instance);
 			if (src == null) {

@@ -1,13 +1,11 @@
 // Stands in for the Unity engine (UnityEngine) for this project, not the real engine: GameObject and Transform.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-	public enum Space { World, Self }
+	public enum PrimitiveType { Plane }
 
 	public sealed class GameObject : Object
 	{
@@ -17,9 +15,7 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject () : this ("New Game Object") { }
 		public GameObject (string name) : this (name, true) { }
-		public GameObject (string name, params Type[] components) : this (name, true) { foreach (Type t in components) AddComponent (t); }
 		internal GameObject (string name, bool register)
 		{
 			this.name = name;
@@ -34,7 +30,6 @@ namespace UnityEngine
 		public bool activeSelf => m_active;
 		public bool activeInHierarchy => m_active && (m_transform.m_parent == null || m_transform.m_parent.m_go.activeInHierarchy);
 		public Camera camera => GetComponent<Camera> ();
-		public Collider collider => GetComponent<Collider> ();
 		public Renderer renderer => GetComponent<Renderer> ();
 
 		public void SetActive (bool value)
@@ -43,11 +38,8 @@ namespace UnityEngine
 			if (value) { m_active = true; if (activeInHierarchy) Eng.Activate (this); }
 			else { if (activeInHierarchy) Eng.Deactivate (this); m_active = false; }
 		}
-		public void SetActiveRecursively (bool value) { foreach (Transform t in m_transform.Subtree ()) t.m_go.SetActive (value); }
 
 		public T GetComponent<T> () { foreach (Component c in m_comps) if (c is T t) return t; return default; }
-		public Component GetComponent (Type type) { foreach (Component c in m_comps) if (type.IsInstanceOfType (c)) return c; return null; }
-		public Component GetComponent (string type) { foreach (Component c in m_comps) for (Type t = c.GetType (); t != null; t = t.BaseType) if (t.Name == type) return c; return null; }
 		public T[] GetComponents<T> () => m_comps.OfType<T> ().ToArray ();
 		public T GetComponentInChildren<T> () => GetComponentsInChildren<T> (false).FirstOrDefault ();
 		public T[] GetComponentsInChildren<T> () => GetComponentsInChildren<T> (false);
@@ -71,7 +63,7 @@ namespace UnityEngine
 			bool found = false;
 			foreach (Component c in m_comps.ToArray ())
 				if (c is MonoBehaviour mb) found |= Eng.Call (mb, methodName, value, true);
-			if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError ("SendMessage " + methodName + " has no receiver!");
+			if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError ("nobody on " + name + " takes " + methodName);
 		}
 
 		public static GameObject Find (string name)
@@ -93,7 +85,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		public Vector3 localPosition, localScale = Vector3.one;
 		public Quaternion localRotation = Quaternion.identity;
@@ -106,9 +98,8 @@ namespace UnityEngine
 			foreach (Transform c in m_children.ToArray ()) foreach (Transform t in c.Subtree ()) yield return t;
 		}
 
-		public Transform parent { get { return m_parent; } set { SetParent (value, true); } }
-		public void SetParent (Transform p) => SetParent (p, true);
-		public void SetParent (Transform p, bool worldPositionStays)
+		public Transform parent { get { return m_parent; } set { SetParent (value); } }
+		void SetParent (Transform p)
 		{
 			if (p == m_parent) return;
 			Vector3 pos = position, scale = lossyScale; Quaternion rot = rotation;
@@ -117,17 +108,12 @@ namespace UnityEngine
 			m_parent?.m_children.Remove (this);
 			m_parent = p;
 			p?.m_children.Add (this);
-			if (worldPositionStays) {
-				position = pos; rotation = rot;
-				if (p != null) { Vector3 ps = p.lossyScale; localScale = new Vector3 (Div (scale.x, ps.x), Div (scale.y, ps.y), Div (scale.z, ps.z)); } else localScale = scale;
-			}
+			position = pos; rotation = rot;
+			if (p != null) { Vector3 ps = p.lossyScale; localScale = new Vector3 (Div (scale.x, ps.x), Div (scale.y, ps.y), Div (scale.z, ps.z)); } else localScale = scale;
 			if (!wasActive && nowActive) Eng.Activate (m_go);
 		}
 		static float Div (float a, float b) => b == 0 ? 0 : a / b;
 
-		public int childCount => m_children.Count;
-		public Transform GetChild (int i) => m_children[i];
-		public IEnumerator GetEnumerator () => m_children.ToArray ().GetEnumerator ();
 		public Transform Find (string n)
 		{
 			Transform cur = this;
@@ -147,9 +133,6 @@ namespace UnityEngine
 			get { return m_parent == null ? localPosition : m_parent.TransformPoint (localPosition); }
 			set { localPosition = m_parent == null ? value : m_parent.InverseTransformPoint (value); }
 		}
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
-		public Vector3 forward => rotation * Vector3.forward;
 
 		public Vector3 TransformPoint (Vector3 p) => position + rotation * Vector3.Scale (lossyScale, p);
 		public Vector3 InverseTransformPoint (Vector3 p)
@@ -158,8 +141,7 @@ namespace UnityEngine
 			return new Vector3 (Div (v.x, s.x), Div (v.y, s.y), Div (v.z, s.z));
 		}
 
-		public void Translate (Vector3 v) => Translate (v, Space.Self);
-		public void Translate (float x, float y, float z) => Translate (new Vector3 (x, y, z), Space.Self);
-		public void Translate (Vector3 v, Space space) => position += space == Space.Self ? rotation * v : v;
+		public void Translate (Vector3 v) => position += rotation * v;
+		public void Translate (float x, float y, float z) => Translate (new Vector3 (x, y, z));
 	}
 }

@@ -44,13 +44,11 @@ namespace UnityEngine
 		public static Vector3 operator - (Vector3 a, Vector3 b) => new Vector3 (a.x - b.x, a.y - b.y, a.z - b.z);
 		public static Vector3 operator - (Vector3 a) => new Vector3 (-a.x, -a.y, -a.z);
 		public static Vector3 operator * (Vector3 a, float d) => new Vector3 (a.x * d, a.y * d, a.z * d);
-		public static Vector3 operator * (float d, Vector3 a) => new Vector3 (a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator / (Vector3 a, float d) => new Vector3 (a.x / d, a.y / d, a.z / d);
-		public static bool operator == (Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
+		public static bool operator == (Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
 		public static bool operator != (Vector3 a, Vector3 b) => !(a == b);
 		public override bool Equals (object o) => o is Vector3 v && v.x == x && v.y == y && v.z == z;
 		public override int GetHashCode () => HashCode.Combine (x, y, z);
-		public override string ToString () => string.Format (System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
 	}
 
 	public struct Quaternion
@@ -65,8 +63,6 @@ namespace UnityEngine
 			float s = (float)Math.Sin (h);
 			return new Quaternion (axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos (h));
 		}
-		public static Quaternion Euler (float ex, float ey, float ez) => AngleAxis (ey, Vector3.up) * AngleAxis (ex, Vector3.right) * AngleAxis (ez, Vector3.forward);
-		public static Quaternion Euler (Vector3 e) => Euler (e.x, e.y, e.z);
 		public static Quaternion Inverse (Quaternion q) => new Quaternion (-q.x, -q.y, -q.z, q.w);
 		public static Quaternion operator * (Quaternion a, Quaternion b) => new Quaternion (
 			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
@@ -79,40 +75,35 @@ namespace UnityEngine
 			Vector3 t = Vector3.Cross (u, v) * 2;
 			return v + t * q.w + Vector3.Cross (u, t);
 		}
-		public static bool operator == (Quaternion a, Quaternion b) => Math.Abs (a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w) > 0.999999f;
+		public static bool operator == (Quaternion a, Quaternion b) => Math.Abs (a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w) > 1 - 1e-6f;
 		public static bool operator != (Quaternion a, Quaternion b) => !(a == b);
 		public override bool Equals (object o) => o is Quaternion q && q.x == x && q.y == y && q.z == z && q.w == w;
 		public override int GetHashCode () => HashCode.Combine (x, y, z, w);
-		public override string ToString () => string.Format (System.Globalization.CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
 	}
 
 	public struct Color
 	{
 		public float r, g, b, a;
 		public Color (float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-		public Color (float r, float g, float b) : this (r, g, b, 1) { }
 		public static Color white => new Color (1, 1, 1, 1);
 		public static Color red => new Color (1, 0, 0, 1);
 		public static Color black => new Color (0, 0, 0, 1);
 		public static Color green => new Color (0, 1, 0, 1);
 		public static Color gray => grey;
 		public static Color blue => new Color (0, 0, 1, 1);
-		public static Color yellow => new Color (1, 0.92156863f, 0.015686275f, 1);
+		public static Color yellow => new Color (1, 1, 0, 1);
 		public static Color grey => new Color (0.5f, 0.5f, 0.5f, 1);
 		public static Color Lerp (Color x, Color y, float t) { t = Mathf.Clamp01 (t); return new Color (x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
-		public static Color operator * (Color c, float d) => new Color (c.r * d, c.g * d, c.b * d, c.a * d);
 		public static bool operator == (Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
 		public static bool operator != (Color x, Color y) => !(x == y);
 		public override bool Equals (object o) => o is Color c && c == this;
 		public override int GetHashCode () => HashCode.Combine (r, g, b, a);
-		public override string ToString () => string.Format (System.Globalization.CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
 	}
 
 	public struct Rect
 	{
 		public float x, y, width, height;
 		public Rect (float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-		public override string ToString () => string.Format (System.Globalization.CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
 	}
 
 	public struct Bounds
@@ -126,11 +117,9 @@ namespace UnityEngine
 	{
 		public const float PI = (float)Math.PI, Deg2Rad = PI / 180f, Rad2Deg = 180f / PI;
 		public static float Abs (float f) => Math.Abs (f);
-		public static int Abs (int f) => Math.Abs (f);
 		public static float Sin (float f) => (float)Math.Sin (f);
 		public static float Floor (float f) => (float)Math.Floor (f);
 		public static float Clamp (float v, float min, float max) => v < min ? min : v > max ? max : v;
-		public static int Clamp (int v, int min, int max) => v < min ? min : v > max ? max : v;
 		public static float Clamp01 (float v) => Clamp (v, 0, 1);
 		public static float Lerp (float a, float b, float t) => a + (b - a) * Clamp01 (t);
 		public static float Repeat (float t, float len) => Clamp (t - Floor (t / len) * len, 0, len);

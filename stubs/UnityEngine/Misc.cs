@@ -13,7 +13,7 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		internal static double s_time, s_sinceLoad, s_real;
+		internal static double s_time, s_sinceLoad;
 		public static float time => (float)s_time;
 		public static float timeSinceLevelLoad => (float)s_sinceLoad;
 		public static float deltaTime { get; private set; }
@@ -22,19 +22,13 @@ namespace UnityEngine
 		internal static void Advance ()
 		{
 			deltaTime = EngineHost.FrameTime * timeScale;
-			s_time += deltaTime; s_sinceLoad += deltaTime; s_real += EngineHost.FrameTime;
+			s_time += deltaTime; s_sinceLoad += deltaTime;
 			frameCount++;
 		}
-		internal static void Reset () { s_time = s_sinceLoad = s_real = 0; deltaTime = 0; timeScale = 1; frameCount = 0; }
+		internal static void Reset () { s_time = s_sinceLoad = 0; deltaTime = 0; timeScale = 1; frameCount = 0; }
 	}
 
-	public enum KeyCode
-	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319, Mouse0 = 323, Mouse1, Mouse2
-	}
+	public enum KeyCode { Escape }
 
 	public static class Input
 	{
@@ -45,19 +39,18 @@ namespace UnityEngine
 		internal static void Reset () { s_pos = s_nextPos = Vector3.zero; s_held = s_prevHeld = s_nextHeld = false; s_keys.Clear (); s_nextKeys.Clear (); multiTouchEnabled = true; }
 		public static Vector3 mousePosition => s_pos;
 		public static bool multiTouchEnabled { get; set; } = true;
-		public static int touchCount => s_held ? 1 : 0;
 		public static bool GetMouseButtonDown (int button) => button == 0 && s_held && !s_prevHeld;
 		public static bool GetMouseButtonUp (int button) => button == 0 && !s_held && s_prevHeld;
 		public static bool GetKeyDown (KeyCode key) => s_keys.Contains (key);
 	}
 
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
+	public enum ScreenOrientation { AutoRotation }
 
 	public static class Screen
 	{
 		public static int width => 1280;
 		public static int height => 720;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
+		public static ScreenOrientation orientation { get; set; }
 		public static bool autorotateToPortrait { get; set; }
 		public static bool autorotateToPortraitUpsideDown { get; set; }
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
@@ -72,7 +65,7 @@ namespace UnityEngine
 		public static void LoadLevel (string name)
 		{
 			int i = Eng.SceneIndex (name);
-			if (i < 0) Debug.LogError ("Level '" + name + "' couldn't be loaded"); else Eng.pendingLevel = i;
+			if (i < 0) Debug.LogError ("no scene named " + name); else Eng.pendingLevel = i;
 		}
 		public static void Quit () => Eng.quit = true;
 	}
@@ -87,7 +80,6 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		public byte[] bytes { get; set; } = new byte[0];
-		public string text => Encoding.UTF8.GetString (bytes);
 		public TextAsset () { }
 		public TextAsset (byte[] bytes) { this.bytes = bytes; }
 	}
@@ -129,12 +121,8 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static void Log (object message) => Eng.log.Add (message?.ToString () ?? "Null");
-		public static void Log (object message, Object context) => Log (message);
+		public static void Log (object message) => Eng.log.Add (message?.ToString () ?? "null");
 		public static void LogError (object message) => Eng.log.Add ("error: " + message);
-		public static void LogError (object message, Object context) => LogError (message);
-		public static void DrawLine (Vector3 start, Vector3 end) { }
-		public static void DrawLine (Vector3 start, Vector3 end, Color color) { }
 	}
 
 	public class Camera : Behaviour
@@ -156,9 +144,7 @@ namespace UnityEngine
 		Dictionary<string, Color> m_colors = new Dictionary<string, Color> ();
 		public Material (Shader shader) { this.shader = shader; }
 		public Material (Material source) { shader = source.shader; name = source.name; m_colors = new Dictionary<string, Color> (source.m_colors); }
-		public Color color { get { return GetColor ("_Color"); } set { SetColor ("_Color", value); } }
 		public void SetColor (string propertyName, Color c) => m_colors[propertyName] = c;
-		public Color GetColor (string propertyName) => m_colors.TryGetValue (propertyName, out Color c) ? c : Color.white;
 	}
 
 	public class Renderer : Component
@@ -183,9 +169,6 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public float length { get; set; }
-		public AudioClip () { }
-		public AudioClip (string name, float length = 0) { this.name = name; this.length = length; }
 	}
 
 	public class AudioSource : Behaviour
@@ -194,17 +177,14 @@ namespace UnityEngine
 		public bool loop, playOnAwake = true;
 		public float pitch = 1;
 		float m_volume = 1;
-		[NonSerialized] bool m_playing;
-		[NonSerialized] double m_start;
 		static string Fmt (float v) => v.ToString (CultureInfo.InvariantCulture);
 		string ClipName => clip != null ? clip.name : "none";
 		public float volume {
 			get { return m_volume; }
 			set { value = Mathf.Clamp01 (value); if (value != m_volume) Eng.log.Add ("volume: " + ClipName + " " + Fmt (value)); m_volume = value; }
 		}
-		public bool isPlaying => m_playing && (loop || Time.s_real < m_start + (clip != null ? clip.length : 0));
-		public void Play () { m_playing = true; m_start = Time.s_real; Eng.log.Add ("play: " + ClipName + " volume " + Fmt (m_volume)); }
+		public void Play () { Eng.log.Add ("play: " + ClipName + " volume " + Fmt (m_volume)); }
 		public void PlayOneShot (AudioClip c, float volumeScale) { if (c != null) Eng.log.Add ("play: " + c.name + " volume " + Fmt (m_volume * volumeScale)); }
-		public void Stop () { m_playing = false; Eng.log.Add ("stop: " + ClipName); }
+		public void Stop () { Eng.log.Add ("stop: " + ClipName); }
 	}
 }

@@ -17,13 +17,11 @@ namespace UnityEngine
 		public static bool operator != (Object a, Object b) => !(a == b);
 		public override bool Equals (object o) => o is Object u ? this == u : o == null && m_destroyed;
 		public override int GetHashCode () => base.GetHashCode ();
-		public override string ToString () => name + " (" + GetType ().Name + ")";
+		public override string ToString () => name;
 
 		public static Object Instantiate (Object original) => Cloner.Instantiate (original, null, null);
 		public static Object Instantiate (Object original, Vector3 position, Quaternion rotation) => Cloner.Instantiate (original, position, rotation);
-		public static T Instantiate<T> (T original) where T : Object => (T)Cloner.Instantiate (original, null, null);
-		public static void Destroy (Object obj) { Destroy (obj, 0); }
-		public static void Destroy (Object obj, float t) { if (!IsNull (obj)) Eng.destroyQueue.Add ((obj, Time.s_time + t)); }
+		public static void Destroy (Object obj) { if (!IsNull (obj)) Eng.destroyQueue.Add ((obj, Time.s_time)); }
 		public static void DontDestroyOnLoad (Object obj)
 		{
 			GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -39,17 +37,10 @@ namespace UnityEngine
 		public override string name { get { return m_go.name; } set { m_go.name = value; } }
 		public string tag { get { return m_go.tag; } set { m_go.tag = value; } }
 		public Camera camera => GetComponent<Camera> ();
-		public Collider collider => GetComponent<Collider> ();
-		public Renderer renderer => GetComponent<Renderer> ();
 		public T GetComponent<T> () => m_go.GetComponent<T> ();
-		public Component GetComponent (Type t) => m_go.GetComponent (t);
-		public T[] GetComponents<T> () => m_go.GetComponents<T> ();
 		public T GetComponentInChildren<T> () => m_go.GetComponentInChildren<T> ();
-		public T[] GetComponentsInChildren<T> () => m_go.GetComponentsInChildren<T> (false);
 		public T[] GetComponentsInChildren<T> (bool includeInactive) => m_go.GetComponentsInChildren<T> (includeInactive);
 		public void SendMessage (string m) => m_go.SendMessage (m, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage (string m, object v) => m_go.SendMessage (m, v, SendMessageOptions.RequireReceiver);
-		public void SendMessage (string m, object v, SendMessageOptions o) => m_go.SendMessage (m, v, o);
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -70,10 +61,9 @@ namespace UnityEngine
 		}
 	}
 
-	public class YieldInstruction { }
-	public class WaitForSeconds : YieldInstruction { internal float m_t; public WaitForSeconds (float seconds) { m_t = seconds; } }
+	public class WaitForSeconds { internal float m_t; public WaitForSeconds (float seconds) { m_t = seconds; } }
 	internal class InvokeEntry { internal string name; internal double due; internal float repeat; }
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
 		internal MonoBehaviour owner;
 		internal Stack<IEnumerator> stack = new Stack<IEnumerator> ();
@@ -92,21 +82,15 @@ namespace UnityEngine
 		public void Invoke (string methodName, float time) => m_invokes.Add (new InvokeEntry { name = methodName, due = Time.s_time + time, repeat = -1 });
 		public void InvokeRepeating (string methodName, float time, float repeatRate) => m_invokes.Add (new InvokeEntry { name = methodName, due = Time.s_time + time, repeat = repeatRate });
 		public void CancelInvoke () => m_invokes.Clear ();
-		public void CancelInvoke (string methodName) => m_invokes.RemoveAll (i => i.name == methodName);
 
 		public Coroutine StartCoroutine (IEnumerator routine)
 		{
-			if (!m_go.activeInHierarchy && !Eng.Deferred (m_go)) { Debug.LogError ("Coroutine couldn't be started because the the game object '" + m_go.name + "' is inactive!"); return null; }
+			if (!m_go.activeInHierarchy && !Eng.Deferred (m_go)) { Debug.LogError ("coroutine not started: " + m_go.name + " is inactive"); return null; }
 			Coroutine c = new Coroutine { owner = this };
 			c.stack.Push (routine);
 			m_routines.Add (c);
 			Eng.Step (c);
 			return c;
-		}
-		public Coroutine StartCoroutine (string methodName, object value = null)
-		{
-			var m = Eng.FindMethod (GetType (), methodName);
-			return StartCoroutine ((IEnumerator)m.Invoke (this, m.GetParameters ().Length == 1 ? new[] { value } : null));
 		}
 		public void StopAllCoroutines () { foreach (Coroutine c in m_routines) c.done = true; m_routines.Clear (); }
 	}

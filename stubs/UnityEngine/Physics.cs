@@ -36,7 +36,7 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "ROAD", "MONSTER", "BULLET", "FRIEND", "TREASURE" };
+		static readonly string[] s_names = { "Default", "ROAD", "MONSTER", "BULLET", "FRIEND", "TREASURE" };
 		public static int NameToLayer (string name) => string.IsNullOrEmpty (name) ? -1 : Array.IndexOf (s_names, name);
 	}
 
@@ -45,10 +45,9 @@ namespace UnityEngine
 		static bool[,] s_ignore = new bool[32, 32];
 		static List<(Collider, Collider)> s_pairs = new List<(Collider, Collider)> ();
 
-		public static void IgnoreLayerCollision (int layer1, int layer2) => IgnoreLayerCollision (layer1, layer2, true);
 		public static void IgnoreLayerCollision (int layer1, int layer2, bool ignore)
 		{
-			if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) { Debug.LogError ("layer numbers must be between 0 and 31"); return; }
+			if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) { Debug.LogError ("no such layer"); return; }
 			s_ignore[layer1, layer2] = s_ignore[layer2, layer1] = ignore;
 		}
 		internal static void Reset () { s_ignore = new bool[32, 32]; s_pairs.Clear (); }

@@ -25,40 +25,39 @@ public class tk2dSpriteAnimationClip
 
 public class tk2dSpriteAnimator : MonoBehaviour
 {
-	/// <summary>Host: the clips this animator has; Play() restarts the current clip, at first clips[defaultClipId].</summary>
+	/// <summary>Host: the clips this animator has; Play() restarts the current clip, at first clips[0].</summary>
 	public List<tk2dSpriteAnimationClip> clips = new List<tk2dSpriteAnimationClip>();
-	public int defaultClipId;
 	public bool playAutomatically;
 	/// <summary>Called when a clip that plays once reaches its end.</summary>
 	public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip> AnimationCompleted;
 
-	public tk2dSpriteAnimationClip CurrentClip { get; private set; }
-	public bool Playing { get; private set; }
+	tk2dSpriteAnimationClip mClip;
+	bool mPlaying;
 	float mTime;
 
 	void Start () { if (playAutomatically) Play(); }
 
 	public tk2dSpriteAnimationClip GetClipByName (string name) { return clips.Find(c => c.name == name); }
 
-	public void Play () { Play(CurrentClip ?? (defaultClipId < clips.Count ? clips[defaultClipId] : null)); }
+	public void Play () { Play(mClip ?? (clips.Count > 0 ? clips[0] : null)); }
 
 	public void Play (string name) { Play(GetClipByName(name)); }
 
 	void Play (tk2dSpriteAnimationClip clip)
 	{
-		CurrentClip = clip;
-		Playing = clip != null;
+		mClip = clip;
+		mPlaying = clip != null;
 		mTime = 0f;
 	}
 
 	void Update ()
 	{
-		if (!Playing) return;
+		if (!mPlaying) return;
 		mTime += Time.deltaTime;
-		if (CurrentClip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once && mTime >= CurrentClip.length)
+		if (mClip.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once && mTime >= mClip.length)
 		{
-			Playing = false;
-			if (AnimationCompleted != null) AnimationCompleted(this, CurrentClip);
+			mPlaying = false;
+			if (AnimationCompleted != null) AnimationCompleted(this, mClip);
 		}
 	}
 }
