@@ -185,6 +185,19 @@ public class BattleSkillTests
 		Assert.Equal (after, Get<object> (goblin, field));
 	}
 
+	/// <summary>A hit does not end a stun: the monster stays stunned until the stun runs out.</summary>
+	[Fact]
+	public void AHitLeavesAStunnedMonsterStunned ()
+	{
+		CGameManager gm = Battle (0);
+		CMonster goblin = Put (gm, 1, 900);
+		Host.Wait (0.1f);
+		goblin.GetAura (new CAura { m_type = AURA_TYPE.AURA_STUN, m_fDuration = 2 });
+		Assert.True (goblin.ApplyDmg (5, ATTACK_TYPE.Physical));
+		Host.Wait (1);
+		Assert.Equal (MON_STATE.Stunning, Get<MON_STATE> (goblin, "m_state"));
+	}
+
 	[Fact]
 	public void TheShamansHealAuraHealsTheMonstersAroundIt ()
 	{

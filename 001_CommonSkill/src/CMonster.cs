@@ -1180,8 +1180,8 @@ public class CMonster : MonoBehaviour
             Anim.Play("Hit");
 			Anim.AnimationCompleted = HitCompleteDelegate;
 			
-			// This test is always true, so a hit cancels a stun.
-			if(m_state != Defines.MON_STATE.Stunning || m_state != Defines.MON_STATE.Dead || m_state != Defines.MON_STATE.Dying)
+			// A hit does not end a stun, as in HitCompleteDelegate.
+			if(m_state != Defines.MON_STATE.Stunning && m_state != Defines.MON_STATE.Dead && m_state != Defines.MON_STATE.Dying)
 			{
             	m_state = Defines.MON_STATE.Hitting;
 			}
