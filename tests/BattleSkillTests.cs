@@ -357,6 +357,26 @@ public class BattleSkillTests
 		Assert.Equal (0.4f, Get<float> (goblin, "m_fSpeedMod"), 3);
 	}
 
+	/// <summary>Frams: arrow cooldown -15%, given after Tify is set up, shortens the arrow's 1 s cooldown.</summary>
+	[Fact]
+	public void APixieCooldownEffectShortensTheCooldown ()
+	{
+		Battle (4, 5);
+		Host.Wait (5);
+		Host.Run ("tap:400,360");
+		Host.Wait (0.9f);
+		Assert.True (Friend (0).m_normalSkill.CanUse ());
+	}
+
+	/// <summary>A wave asking for a path the map lacks sends its monster down path 1.</summary>
+	[Fact]
+	public void APathPastTheMapsPathsFallsBackToPath1 ()
+	{
+		CGameManager gm = Battle (0);
+		gm.Spawn (1, 1, 3, 0);
+		Assert.Equal (new Vector3 (1250, 360, 0), Host.Active<CMonster> ().Single ().transform.position);
+	}
+
 	[Fact]
 	public void TheTestStageCountsFriendsShowsTheFpsAndDropsSprites ()
 	{

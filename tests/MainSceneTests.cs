@@ -177,6 +177,11 @@ public class MainSceneTests
 		Assert.Matches ("label Countdown: 0:5[0-9]", screen);
 		Assert.Single (SavedUser ().assignedTask);
 
+		// An offered task's note after the working one's shows the offer's time, not that countdown.
+		screen = Game.Steps ("click:OnTaskInfo#3", "click:OnCloseTaskInfo", "click:OnTaskInfo", "wait:1");
+		Assert.Contains ("label Time: estimated time : 1 min", screen);
+		Game.Steps ("click:OnCloseTaskInfo");
+
 		// A busy worker is not offered.
 		Game.Steps ("click:OnTaskInfo", "click:OnAssignChar1");
 		Assert.False (GameObject.Find ("Worker1").GetComponent<UIButton> ().isEnabled);

@@ -248,8 +248,9 @@ public class CGameManager : MonoBehaviour
         }
 
 
-        // A path ID of 0 falls back to the first path, and so does alternate path ID 0.
-        if (nPathID == 0 || m_path1.GetLength(0) < nPathID - 1)
+        // A path ID of 0 or past the map's paths falls back to the first path, and so does
+        // alternate path ID 0.
+        if (nPathID == 0 || m_path1.GetLength(0) < nPathID)
         {
             nPathID = 1;
         }

@@ -190,6 +190,7 @@ public class TaskObj : MonoBehaviour {
 	/// </summary>
 	public void SetTaskDetail(DataModels.TaskInfo task)
 	{
+		bSet = false;
 		if(getButton)
 		{
 			getButton.SetActive(false);

@@ -342,8 +342,10 @@ public class CSkill
 
 		public void PostProcess ()
 		{
-			// Sets the cooldown from the moment of the call. The caller runs this after a use, and
-			// CanUse stays false until the time passes.
+			// Sets the cooldown from the moment of the call, with the fire-rate bonus in force then
+			// (perks, the pixie, auras). The caller runs this after a use, and CanUse stays false
+			// until the time passes.
+			m_fRealRate = m_fFireRate - m_fFireRate * m_fBonusFireRate;
 			m_fUsableTime = Time.timeSinceLevelLoad + m_fRealRate;
 		}
 
