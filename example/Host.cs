@@ -116,7 +116,7 @@ public static class Host
 		return EngineHost.SceneObjects ().Where (o => o.activeInHierarchy).SelectMany (o => o.GetComponents<T> ());
 	}
 
-	/// <summary>The screen as text: labels, sprites, sliders, tagged objects, then the log since the last print.</summary>
+	/// <summary>The screen as text: labels, sprites, sliders, disabled buttons, characters, tagged objects, then the log since the last print.</summary>
 	public static string Show ()
 	{
 		var sb = new StringBuilder ();
@@ -125,11 +125,18 @@ public static class Host
 			foreach (var label in o.GetComponents<UILabel> ().Where (l => l.alpha > 0))
 				sb.AppendLine ("label " + o.name + ": " + label.text);
 			foreach (var sprite in o.GetComponents<UISprite> ())
-				sb.AppendLine ("sprite " + o.name + ": " + sprite.spriteName + " alpha " + F (sprite.alpha) + Tint (sprite.color));
+				sb.AppendLine ("sprite " + o.name + ": " + sprite.spriteName + " alpha " + F (sprite.alpha) + Tint (sprite.color)
+					+ (sprite.fillAmount < 1 ? " fill " + F (sprite.fillAmount) : "") + (o.name == "SelectMark" || o.name == "SelectIndicator" ? At (o) : ""));
+			foreach (var sprite in o.GetComponents<tk2dSprite> ())
+				sb.AppendLine ("tk2d sprite " + o.name + ": alpha " + F (sprite.color.a));
 			foreach (var slider in o.GetComponents<UISlider> ())
 				sb.AppendLine ("slider " + o.name + ": " + F (slider.sliderValue));
+			foreach (var button in o.GetComponents<UIButton> ().Where (b => !b.isEnabled))
+				sb.AppendLine ("button " + o.name + ": disabled");
+			if (o.GetComponent<CFriend> () != null || o.GetComponent<CPixie> () != null)
+				sb.AppendLine ("character " + o.name + At (o));
 			if (o.tag != "Untagged")
-				sb.AppendLine ("object " + o.name + " [" + o.tag + "] at " + F (o.transform.position.x) + "," + F (o.transform.position.y));
+				sb.AppendLine ("object " + o.name + " [" + o.tag + "]" + At (o));
 		}
 		foreach (string line in EngineHost.Log)
 			sb.AppendLine ("log: " + line);
@@ -141,6 +148,11 @@ public static class Host
 	static string Tint (Color c)
 	{
 		return c.r == 1 && c.g == 1 && c.b == 1 ? "" : " color " + F (c.r) + "," + F (c.g) + "," + F (c.b);
+	}
+
+	static string At (GameObject o)
+	{
+		return " at " + F (o.transform.position.x) + "," + F (o.transform.position.y);
 	}
 
 	static Vector3 Point (string xy)

@@ -24,6 +24,8 @@ public static class Program
 			Console.Write (Host.Run (args [i]));
 		}
 		Console.Write (Host.Show ());
+		// The run ends as a quitting player's: the scene's objects get OnDestroy (the task board saves there).
+		UnityEngine.EngineHost.Reset ();
 		return 0;
 	}
 }

@@ -97,6 +97,8 @@ public class BattleTests
 		CStageButton[] buttons = Host.Active<CStageButton> ().ToArray ();
 		Assert.True (buttons [0].star2.activeSelf && !buttons [0].star3.activeSelf);
 		Assert.Equal ("stage_select", buttons [1].back.spriteName);
+		// The next battle plays its own music again.
+		Assert.Contains ("log: play: BGM_BasicBattle", Game.Steps ("wait:0.5", "click:OnOk", "click:OnStage", "wait:6"));
 		MyProfile.user = null;
 		MyProfile.Load ();
 		Assert.True (MyProfile.user.ClearedStage.Single ().Quest2Cleared);

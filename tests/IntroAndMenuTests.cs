@@ -14,13 +14,12 @@ public class IntroAndMenuTests
 		tk2dSprite ci = Host.Active<tk2dSprite> ().Single ();
 		Host.Wait (0.5f);
 		Assert.InRange (ci.color.a, 0.3f, 0.7f);
-		Host.Wait (1.5f);
-		Assert.Equal (1f, ci.color.a);
+		string screen = Game.Steps ("wait:1.5");
+		Assert.Contains ("tk2d sprite CI: alpha 1", screen);
+		Assert.Contains ("log: play: CI", screen);
 		Host.Wait (1.2f);
 		Assert.InRange (ci.color.a, 0.1f, 0.4f);
-		string screen = Game.Steps ("wait:0.2");
-		Assert.Contains ("== scene: Intro", screen);
-		Assert.Contains ("log: play: CI", screen);
+		Assert.Contains ("== scene: Intro", Game.Steps ("wait:0.2"));
 		Assert.Contains ("== scene: main", Game.Steps ("wait:0.2"));
 	}
 
@@ -37,6 +36,7 @@ public class IntroAndMenuTests
 		CFriend[] placed = Host.Active<CFriend> ().ToArray ();
 		Assert.Equal (new[] { 0, 1 }, placed.Select (f => f.m_nID));
 		Assert.Equal (GameObject.Find ("CharPlace2").transform.position, placed [1].transform.position);
+		Assert.Contains ("character Bardo(Clone) at 290,200", screen);
 
 		user.nMoney = 750;
 		Defines.MyProfile.Save ();
@@ -50,16 +50,21 @@ public class IntroAndMenuTests
 		string dir = Game.Start ();
 		Game.Steps ("wait:4", "click:OnOption");
 		Assert.True (GameObject.Find ("BgmSlider") != null);
-		string screen = Game.Steps ("slide:OnBgmSliderChange=0.3", "slide:OnSoundSliderChange=0.6");
-		Assert.Contains ("log: volume: BGM_Main 0.3", screen);
+		Game.Steps ("slide:OnSoundSliderChange=0.6");
 		Assert.Equal (0.6f, Defines.MyProfile.BgmMgr.soundVolume, 3);
 		Assert.DoesNotContain ("slider BgmSlider", Game.Steps ("key:Escape"));
 		Assert.Contains ("slider BgmSlider", Game.Steps ("key:Escape"));
 
+		// A new run reads the sound back; the music, never saved, stays at 1.
 		Host.Start (dir);
-		screen = Game.Steps ("wait:4", "click:OnOption");
-		Assert.Contains ("slider BgmSlider: 0.3", screen);
+		string screen = Game.Steps ("wait:4", "click:OnOption");
 		Assert.Contains ("slider SfxSlider: 0.6", screen);
+		Assert.Contains ("slider BgmSlider: 1", screen);
+		Assert.Contains ("log: play: BGM_Main volume 1", screen);
+		Assert.Contains ("log: volume: BGM_Main 0.3", Game.Steps ("slide:OnBgmSliderChange=0.3"));
+
+		Host.Start (dir);
+		Assert.Contains ("slider BgmSlider: 0.3", Game.Steps ("wait:4", "click:OnOption"));
 		Assert.Equal (0.3f, Defines.MyProfile.BgmMgr.bgmVolume, 3);
 	}
 }

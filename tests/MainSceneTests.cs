@@ -36,7 +36,7 @@ public class MainSceneTests
 		string screen = Game.Steps ("click:OnGoInfo", "click:OnCharInfoButton1");
 		Assert.Contains ("label Name: Tify", screen);
 		Assert.Equal ("Lv.\n1", Text ("Level"));
-		Assert.Equal (0f, GameObject.Find ("ExpFill").GetComponent<UISprite> ().fillAmount);
+		Assert.Contains ("sprite ExpFill: exp alpha 1 fill 0", screen);
 		Assert.Equal (new[] { "Arrow", "13", "Physical", "1 sec", "500 m", "Both", "None" },
 			new[] { "SkillName1", "Dmg1", "DmgType1", "CoolTime1", "Range1", "Targets1", "OnHit1" }.Select (Text));
 		Assert.Equal (new[] { "Bomb (Active type)", "48", "Magical", "10 sec", "600 m" },
@@ -70,9 +70,8 @@ public class MainSceneTests
 		Assert.DoesNotContain ("label Dmg1", screen);
 
 		Assert.Contains ("label Notice: Wari with you!", Game.Steps ("click:OnSet"));
-		Game.Steps ("click:OnBackToMain");
+		Assert.Contains ("sprite SelectMark: select alpha 1 at 600,400", Game.Steps ("click:OnBackToMain"));
 		Assert.Equal (3, SavedUser ().SelectedPixieID);
-		Assert.Equal (GameObject.Find ("PixieInfo3").transform.position, GameObject.Find ("SelectMark").transform.position);
 		Assert.Empty (Host.Active<CPixie> ());
 	}
 
@@ -167,7 +166,7 @@ public class MainSceneTests
 	[Fact]
 	public void ASentCharacterWorksUntilDoneThenGetAddsTheSuppliesAndFreesHim ()
 	{
-		Game.Start ();
+		string dir = Game.Start ();
 		Game.Steps ("wait:4", "click:OnTaskMenu", "click:OnTaskInfo");
 		TaskInfo task = User.availableTask [0];
 		string screen = Game.Steps ("click:OnAssignChar1", "click:OnConfirmTask", "wait:1");
@@ -183,22 +182,28 @@ public class MainSceneTests
 		Game.Steps ("click:OnCloseTaskInfo");
 
 		// A busy worker is not offered.
-		Game.Steps ("click:OnTaskInfo", "click:OnAssignChar1");
-		Assert.False (GameObject.Find ("Worker1").GetComponent<UIButton> ().isEnabled);
+		Assert.Contains ("button Worker1: disabled", Game.Steps ("click:OnTaskInfo", "click:OnAssignChar1"));
 		Assert.Null (GameObject.Find ("SendPopup"));
 		Game.Steps ("click:OnCloseTaskInfo");
 
-		// Time passes: the task is due.
+		// Time passes: the task is due. A later run collects it and ends as a quitting player's does.
 		User.assignedTask [0].strCompleteDate = DateTime.Now.AddSeconds (-1).ToString ();
-		screen = Game.Steps ("click:OnTaskInfo#3");
-		Assert.Contains ("label Time: estimated time : done", screen);
-		screen = Game.Steps ("click:OnGetReward");
-		Assert.Contains ("log: supplies added:10", screen);
-		Assert.Empty (User.assignedTask);
-		Assert.Equal (10, User.nSupplies);
+		var printed = new System.IO.StringWriter ();
+		System.IO.TextWriter stdout = Console.Out;
+		Console.SetOut (printed);
+		Program.Main (new[] { "--data", dir, "wait:4", "click:OnTaskMenu", "click:OnTaskInfo#3", "show", "click:OnGetReward" });
+		Console.SetOut (stdout);
+		Assert.Contains ("label Time: estimated time : done", printed.ToString ());
+		Assert.Contains ("log: supplies added:10", printed.ToString ());
+
+		// What that run saved: the task gone, the worker free, the supplies counted once.
+		EngineHost.SetDataFolder (dir);
 		UserData saved = SavedUser ();
+		Assert.Empty (saved.assignedTask);
 		Assert.Equal (10, saved.nSupplies);
 		Assert.Equal (CHAR_STATUS.STAT_WAITING, saved.charData [1].status);
+		Host.Start (dir);
+		Game.Steps ("wait:4", "click:OnTaskMenu");
 		CTaskManager board = Host.Active<CTaskManager> ().Single ();
 		Assert.True (board.charButton [0].GetComponent<UIButton> ().isEnabled);
 

@@ -21,7 +21,7 @@ public class ShopTests
 		Assert.Contains ("label ItemName: Farkas", screen);
 		Assert.Contains ("label PriceText: 2.99 $", screen);
 		Assert.Contains ("label SkillName1: Sword master", screen);
-		Assert.Equal (GameObject.Find ("Pos2").transform.position, GameObject.Find ("SelectIndicator").transform.position);
+		Assert.Contains ("sprite SelectIndicator: select alpha 1 at 200,360", screen);
 		Assert.False (Shown ("OnItem3"));
 
 		string refused = null;

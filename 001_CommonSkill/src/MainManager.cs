@@ -89,6 +89,7 @@ public class MainManager : MonoBehaviour
 		}
 		else
 		{
+			temp = 1.0f;
 			BgmSlider.sliderValue = temp;
 			Defines.MyProfile.BgmMgr.ChangeBGMVolume(temp);
 		}

@@ -39,6 +39,10 @@ public class StageSelectManager : MonoBehaviour
 
 	void Start ()
 	{
+		// The menu's music, as the main menu starts it, so the next battle plays its own track.
+		Defines.MyProfile.BgmMgr.Init();
+		Defines.MyProfile.BgmMgr.Play(0);
+
 		if(MyProfile.bFirstLevelup)
 		{
 			MyProfile.bFirstLevelup = false;
