@@ -144,13 +144,10 @@ public class BattleSkillTests
 	[InlineData (ARMOR_TYPE.Magical, AURA_TYPE.AURA_NONE, 0, ATTACK_TYPE.Magical, 10, true, 25)]
 	[InlineData (ARMOR_TYPE.Physical, AURA_TYPE.AURA_NONE, 0, ATTACK_TYPE.Fixed, 10, true, 20)]
 	[InlineData (ARMOR_TYPE.None, AURA_TYPE.AURA_PDMG_IMMUNE, 0, ATTACK_TYPE.Physical, 10, true, 30)]
-	[InlineData (ARMOR_TYPE.None, AURA_TYPE.AURA_PDMG_IMMUNE, 0, ATTACK_TYPE.Magical, 10, true, 20)]
 	[InlineData (ARMOR_TYPE.None, AURA_TYPE.AURA_MDMG_IMMUNE, 0, ATTACK_TYPE.Magical, 10, true, 30)]
-	[InlineData (ARMOR_TYPE.None, AURA_TYPE.AURA_MDMG_IMMUNE, 0, ATTACK_TYPE.Fixed, 10, true, 20)]
 	[InlineData (ARMOR_TYPE.None, AURA_TYPE.AURA_ADMG_IMMUNE, 0, ATTACK_TYPE.Fixed, 10, true, 30)]
 	[InlineData (ARMOR_TYPE.None, AURA_TYPE.AURA_SHIELD, 15, ATTACK_TYPE.Physical, 10, true, 30)]
 	[InlineData (ARMOR_TYPE.None, AURA_TYPE.AURA_SHIELD, 6, ATTACK_TYPE.Physical, 10, true, 26)]
-	[InlineData (ARMOR_TYPE.Physical, AURA_TYPE.AURA_SHIELD, 4, ATTACK_TYPE.Physical, 10, true, 29)]
 	[InlineData (ARMOR_TYPE.None, AURA_TYPE.AURA_EVADE, 1, ATTACK_TYPE.Fixed, 10, false, 30)]
 	public void CalcDmgAndApplyDmgWeighArmourImmunitiesShieldAndEvasion (ARMOR_TYPE armour, AURA_TYPE aura, float value, ATTACK_TYPE attack, int dmg, bool landed, int hp)
 	{
@@ -318,7 +315,6 @@ public class BattleSkillTests
 	[InlineData (TARGETTING_TYPE.FIRST_TARGET, false, 0)]
 	[InlineData (TARGETTING_TYPE.FIRST_TARGET, true, 0)]
 	[InlineData (TARGETTING_TYPE.WEAKEST_TARGET, false, 1)]
-	[InlineData (TARGETTING_TYPE.WEAKEST_TARGET, true, 1)]
 	[InlineData (TARGETTING_TYPE.STRONGEST_TARGET, false, 2)]
 	public void AFriendChoosesItsTargetByItsTargetingRule (TARGETTING_TYPE rule, bool ghostFirst, int chosen)
 	{

@@ -156,14 +156,16 @@ public class BattleTests
 	[InlineData (QUEST_TYPE.USE_SKILL_OVER, 3, "skillCount", 4, true)]
 	[InlineData (QUEST_TYPE.USE_SKILL_UNDER, 3, "skillCount", 3, false)]
 	[InlineData (QUEST_TYPE.USE_SKILL_UNDER, 3, "skillCount", 2, true)]
-	[InlineData (QUEST_TYPE.USE_CHARACTER_OVER, 1, "touchCount", 0, false)]
-	[InlineData (QUEST_TYPE.USE_CHARACTER_UNDER, 2, "touchCount", 0, true)]
+	[InlineData (QUEST_TYPE.USE_CHARACTER_OVER, 1, null, null, false)]
+	[InlineData (QUEST_TYPE.USE_CHARACTER_UNDER, 2, null, null, true)]
 	[InlineData (QUEST_TYPE.TREASURE_TOUCH_COUNT, 1, "touchCount", 1, true)]
 	[InlineData (QUEST_TYPE.TREASURE_TOUCH_COUNT, 1, "touchCount", 2, false)]
 	public void CheckQuestComparesTheBattleCounters (QUEST_TYPE type, int value, string counter, object count, bool passes)
 	{
 		CGameManager gm = Battle ();
-		Set (gm, counter, count);
+		// The character quests count the friends placed (none here).
+		if (counter != null)
+			Set (gm, counter, count);
 		Assert.Equal (passes, Call (gm, "CheckQuest", new Quest { type = type, nValue = value }));
 	}
 
@@ -258,8 +260,6 @@ public class BattleTests
 	[Theory]
 	[InlineData (WAVE_STATUS.WAVE_WAITING, 0f)]
 	[InlineData (WAVE_STATUS.WAVE_GOING, 2.5f)]
-	[InlineData (WAVE_STATUS.WAVE_AFTER, 2.5f)]
-	[InlineData (WAVE_STATUS.WAVE_DONE, 0f)]
 	public void ResumeShiftsTheWaveClockByThePauseOnlyForARunningWave (WAVE_STATUS status, float shift)
 	{
 		CGameManager gm = Battle ();

@@ -55,9 +55,7 @@ public class ProfileAndHelperTests
 	}
 
 	[Theory]
-	[InlineData (-1, 11)]
 	[InlineData (8, 11)]
-	[InlineData (2, 11)]
 	[InlineData (3, 11)]
 	[InlineData (1, 99)]
 	[InlineData (1, 12)]

@@ -1312,8 +1312,8 @@ public class CGameManager : MonoBehaviour
                 }
                 break;
             case QUEST_TYPE.USE_SKILL_OVER:
-                // MORE and LESS use strict comparisons, so an nValue equal to the count fails.
-                // USE_LESS_TOUCH is the only type that passes on equality.
+                // OVER and UNDER use strict comparisons, so an nValue equal to the count fails.
+                // TREASURE_TOUCH_COUNT is the only type that passes on equality.
                 if( skillCount > quest.nValue )
                     ret = true;
                 break;

@@ -238,7 +238,7 @@ public class CTaskManager : MonoBehaviour
 		{
 			TaskInfo info = new TaskInfo();
 			// Random.Range with ints excludes the upper bound, so this picks types 1 to 5 and the
-			// SELLING_SUPPLY case is never drawn.
+			// Sales case is never drawn.
 			info.taskType = (TASK_TYPE)UnityEngine.Random.Range(1,6);
 			// Every job scales off the first character's level; charData must hold at least one
 			// entry.
@@ -343,7 +343,7 @@ public class CTaskManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Frees the worker by setting it back to NORMAL before the reward is added and the profile
+	/// Frees the worker by setting it back to STAT_WAITING before the reward is added and the profile
 	/// saved.
 	/// </summary>
 	void ProcessTaskResult(WorkingTask completed)
@@ -444,8 +444,15 @@ public class CTaskManager : MonoBehaviour
 			// Index 0 is skipped, so charButton[i-1] matches charData[i].
 			for(int i=1; i<Defines.MyProfile.user.charData.Count; ++i)
 			{
-				// A worker back from a task can be sent again.
-				charButton[i-1].GetComponent<UIButton>().isEnabled = Defines.MyProfile.user.charData[i].status == CHAR_STATUS.STAT_WAITING;
+				if(Defines.MyProfile.user.charData[i].status != CHAR_STATUS.STAT_WAITING)
+				{
+					charButton[i-1].GetComponent<UIButton>().isEnabled = false;
+				}
+				else
+				{
+					// A worker back from a task can be sent again.
+					charButton[i-1].GetComponent<UIButton>().isEnabled = true;
+				}
 			}
 		}
 	}

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
 using DataModels;
-using Defines;
 
 /// <summary>
 /// Stage select: reads the pages of stages (one "Stage/{map}" file a page), shows the last played
@@ -14,7 +13,7 @@ public class StageSelectManager : MonoBehaviour
 	public UILabel PageText;
 	public NoticePopup Notice;
 
-	List<PageInfo> pages = new List<PageInfo>();
+	List<Defines.PageInfo> pages = new List<Defines.PageInfo>();
 
 	void Awake ()
 	{
@@ -23,7 +22,7 @@ public class StageSelectManager : MonoBehaviour
 		TextAsset asset;
 		while((asset = Resources.Load("Stage/" + pages.Count.ToString()) as TextAsset) != null)
 		{
-			PageInfo page = new PageInfo();
+			Defines.PageInfo page = new Defines.PageInfo();
 			page.PageName = "Map " + (pages.Count + 1).ToString();
 			using(Stream stream = new MemoryStream(asset.bytes))
 			{
@@ -43,14 +42,14 @@ public class StageSelectManager : MonoBehaviour
 		Defines.MyProfile.BgmMgr.Init();
 		Defines.MyProfile.BgmMgr.Play(0);
 
-		if(MyProfile.bFirstLevelup)
+		if(Defines.MyProfile.bFirstLevelup)
 		{
-			MyProfile.bFirstLevelup = false;
+			Defines.MyProfile.bFirstLevelup = false;
 			Notice.PopLevelGuide();
 		}
 
 		List<StageInfo> last = pages[pages.Count - 1].stageList;
-		if(MyProfile.nLastClearedStage == last[last.Count - 1].nID)
+		if(Defines.MyProfile.nLastClearedStage == last[last.Count - 1].nID)
 		{
 			Notice.ClearAll();
 		}
@@ -62,7 +61,7 @@ public class StageSelectManager : MonoBehaviour
 	/// </summary>
 	void ShowPage ()
 	{
-		int nPage = MyProfile.user.nLastPlayedPage;
+		int nPage = Defines.MyProfile.user.nLastPlayedPage;
 		PageText.text = pages[nPage].PageName;
 		bool bOpen = true;
 		for(int p = 0; p <= nPage; ++p)
@@ -70,7 +69,15 @@ public class StageSelectManager : MonoBehaviour
 			for(int i = 0; i < pages[p].stageList.Count; ++i)
 			{
 				int nID = pages[p].stageList[i].nID;
-				StageInfoS cleared = MyProfile.user.ClearedStage.Find(s => s.nID == nID);
+				StageInfoS cleared = null;
+				foreach(StageInfoS each in Defines.MyProfile.user.ClearedStage)
+				{
+					if(each.nID == nID)
+					{
+						cleared = each;
+						break;
+					}
+				}
 				CLEAR_TYPE type = (cleared != null || bOpen) ? CLEAR_TYPE.TYPE_AVAILABLE : CLEAR_TYPE.TYPE_LOCKED;
 				if(cleared == null)
 					bOpen = false;
@@ -102,16 +109,16 @@ public class StageSelectManager : MonoBehaviour
 	public void OnStage (GameObject button)
 	{
 		int nID = button.GetComponent<CStageButton>().m_nID;
-		foreach(PageInfo page in pages)
+		foreach(Defines.PageInfo page in pages)
 		{
 			foreach(StageInfo info in page.stageList)
 			{
 				if(info.nID == nID)
 				{
-					MyProfile.nCurStage = nID;
-					MyProfile.stageInfo = info;
-					MyProfile.nAvailableCount = info.nRequiredSupplies;
-					MyProfile.Save();
+					Defines.MyProfile.nCurStage = nID;
+					Defines.MyProfile.stageInfo = info;
+					Defines.MyProfile.nAvailableCount = info.nRequiredSupplies;
+					Defines.MyProfile.Save();
 					// The battle scene's build index.
 					Application.LoadLevel(4);
 				}
@@ -121,18 +128,18 @@ public class StageSelectManager : MonoBehaviour
 
 	public void OnPrevPage ()
 	{
-		if(MyProfile.user.nLastPlayedPage > 0)
+		if(Defines.MyProfile.user.nLastPlayedPage > 0)
 		{
-			--MyProfile.user.nLastPlayedPage;
+			--Defines.MyProfile.user.nLastPlayedPage;
 			ShowPage();
 		}
 	}
 
 	public void OnNextPage ()
 	{
-		if(MyProfile.user.nLastPlayedPage < pages.Count - 1)
+		if(Defines.MyProfile.user.nLastPlayedPage < pages.Count - 1)
 		{
-			++MyProfile.user.nLastPlayedPage;
+			++Defines.MyProfile.user.nLastPlayedPage;
 			ShowPage();
 		}
 	}
