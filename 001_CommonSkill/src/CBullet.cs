@@ -66,9 +66,9 @@ public class CBullet : MonoBehaviour
 			}
 			
 			Vector3 pos = m_target.transform.position;
-			// The direction is measured from the fixed start point, not from the current position,
-			// each frame.
-			m_direction = pos - m_vStart;
+			// The direction is measured from the current position each frame, so the shot follows
+			// a moving target.
+			m_direction = pos - transform.position;
 			m_direction.Normalize();
 			
 			Vector3 v = m_direction * ( m_speed * Time.deltaTime );

@@ -817,6 +817,11 @@ public class CGameManager : MonoBehaviour
         }
         if (!bDone)
         {
+            // The last wave ending with no monster left wins here, as no death is left to check it.
+            if (!bWaveDone && m_Wave.Count > 0 && m_flyMonsters.Count + m_groundMonsters.Count == 0 && m_carrier == null)
+            {
+                GameWin();
+            }
             bWaveDone = true;
         }
         else

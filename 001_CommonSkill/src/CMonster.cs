@@ -337,6 +337,8 @@ public class CMonster : MonoBehaviour
 		
 		m_child = Object.Instantiate(m_animation, transform.position, transform.rotation) as GameObject;
 		m_child.transform.parent = transform;
+		// Taken here as well as in Start, as a skill applied on spawn below may tint the sprite.
+		sprite = m_child.GetComponent<tk2dSprite>();
 
 		Anim = m_child.GetComponent<tk2dSpriteAnimator>();
 		Anim.Play("Move");
@@ -862,10 +864,12 @@ public class CMonster : MonoBehaviour
 				m_fSpeedMod += aura.m_fValue1;
 				break;
 			case CommonSkill.AURA_TYPE.AURA_SLOW:
+				float fOldSpeedMod = m_fSpeedMod;
 				m_fSpeedMod -= aura.m_fValue1;
-				// The slow is clamped at 0.1, so on expiry adding back the full value can leave
-				// speed above where it started.
+				// The slow is clamped at 0.1; the stored aura keeps only what was taken, so its
+				// expiry gives back that much.
 				if(m_fSpeedMod < 0.1f)m_fSpeedMod = 0.1f;
+				if(aura.GetDuration() > 0)m_liveAura[m_liveAura.Count - 1].m_fValue1 = fOldSpeedMod - m_fSpeedMod;
 				break;
 			case CommonSkill.AURA_TYPE.AURA_MDMG_IMMUNE:
 				ChangeColor(Color.yellow);

@@ -257,6 +257,7 @@ public class MainManager : MonoBehaviour
 		CharPanel.SetActive(true);
 		CharInfoPup.SetActive(false);
 		TabObj.SetActive(true);
+		OnCharTab();
 		
 		PixiePanel.GetComponent<UIPanel>().alpha = 1.0f;
 		InitInfoMenu();

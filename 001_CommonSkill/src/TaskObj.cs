@@ -62,9 +62,9 @@ public class TaskObj : MonoBehaviour {
 					if(timeText)
 					{
 						System.TimeSpan t1 = CompleteTime - System.DateTime.Now;
-						// Shows only minutes and seconds without padding, so 1 h 5 min 3 s
-						// displays as "5:3".
-						timeText.text = t1.Minutes.ToString()+":"+ t1.Seconds.ToString();
+						// Shows whole minutes and seconds without padding, so 1 h 5 min 3 s
+						// displays as "65:3".
+						timeText.text = ((int)t1.TotalMinutes).ToString()+":"+ t1.Seconds.ToString();
 					}
 				}
 			}

@@ -33,13 +33,15 @@ public class TouchMark : MonoBehaviour {
 	public void InitBomb(Vector3 pos)
 	{
 		bomb = true;
-		// Cancels a pending End from an earlier Play so the bomb mark is not hidden. bomb is never
-		// reset here, so the pulse keeps overriding alpha in later Play calls.
+		// Cancels a pending End from an earlier Play so the bomb mark is not hidden, and stops its
+		// flash tweens so the mark keeps its size and pulse.
 		CancelInvoke();
 		transform.position = pos;
 		gameObject.SetActive(true);
 		gameObject.transform.localScale = OriginalScale;
 		sprite.alpha = 1f;
+		TweenScale.Begin(gameObject, 0f, OriginalScale);
+		TweenAlpha.Begin(gameObject, 0f, 1f);
 	}
 
 	
@@ -52,7 +54,9 @@ public class TouchMark : MonoBehaviour {
 	public void Play(Vector3 pos)
 	{
 		// Cancels an earlier End and restarts from the original scale, so quick repeated touches
-		// restart the animation instead of hiding the mark mid-tween.
+		// restart the animation instead of hiding the mark mid-tween. The bomb pulse stops, so the
+		// flash fades out.
+		bomb = false;
 		CancelInvoke();
 		transform.position = pos;
 		gameObject.SetActive(true);

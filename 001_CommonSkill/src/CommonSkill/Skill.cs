@@ -164,9 +164,8 @@ public class CSkill
 
 		public float GetCoolRate ()
 		{
-			// Divides by the base rate rather than the bonus-adjusted one, so the result does not
-			// reach exactly 1.0 when a fire-rate bonus is set.
-			float fRet = (Mathf.Abs (m_fRealRate - (m_fUsableTime - Time.timeSinceLevelLoad))) / m_fFireRate;
+			// Divides by the bonus-adjusted rate, so the result reaches 1.0 when the skill is ready.
+			float fRet = (Mathf.Abs (m_fRealRate - (m_fUsableTime - Time.timeSinceLevelLoad))) / m_fRealRate;
 			return fRet;
 		}
 
@@ -433,6 +432,10 @@ public class CSkill
 		{
 			yield return new WaitForSeconds (fHitDelta);
 
+			// An owner destroyed during the delay fires nothing, as in ProcessInstant.
+			if (!m_owner)
+				yield break;
+
 			float fHitRange = m_fHitRadius;
 			ATTACK_TYPE attackType = m_attackType;
 			PROJ_TYPE projType = m_projType;
@@ -470,6 +473,10 @@ public class CSkill
 		IEnumerator ProcessProjectile (Vector3 vTargetPos)
 		{
 			yield return new WaitForSeconds (fHitDelta);
+
+			// An owner destroyed during the delay fires nothing, as in ProcessInstant.
+			if (!m_owner)
+				yield break;
 
 			float fHitRange = m_fHitRadius;
 			ATTACK_TYPE attackType = m_attackType;

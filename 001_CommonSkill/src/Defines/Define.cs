@@ -278,17 +278,18 @@ namespace Defines
 				List<int> list1 = new List<int> ();
 				System.IO.FileStream file = System.IO.File.Open (szPath, System.IO.FileMode.Open);
 				ProtoBuf.Meta.TypeModel model = new MySerializer ();
-				model.DeserializeWithLengthPrefix (file, list1, typeof(List<int>), ProtoBuf.PrefixStyle.Base128, 0);
-				file.Close ();
+				using (file)
+					model.DeserializeWithLengthPrefix (file, list1, typeof(List<int>), ProtoBuf.PrefixStyle.Base128, 0);
 
 				foreach (var nID in list1) {
 					szPath = Application.dataPath + "/Resources/Perk/" + nID.ToString () + ".bytes";
 					if (System.IO.File.Exists (szPath)) {
 						PerkData info = new PerkData ();
 						file = System.IO.File.Open (szPath, System.IO.FileMode.Open);
-						model.DeserializeWithLengthPrefix (file, info, typeof(PerkData), ProtoBuf.PrefixStyle.Base128, 0);
-						perkInfo.Add (info.nID, info);
-						file.Close ();
+						using (file) {
+							model.DeserializeWithLengthPrefix (file, info, typeof(PerkData), ProtoBuf.PrefixStyle.Base128, 0);
+							perkInfo.Add (info.nID, info);
+						}
 					} else {
 						Debug.LogError ("Perk file not exist!");
 					}
@@ -302,16 +303,15 @@ namespace Defines
 			if (System.IO.File.Exists (szPath)) {
 				System.IO.FileStream file = System.IO.File.Open (szPath, System.IO.FileMode.Open);
 				ProtoBuf.Meta.TypeModel model = new MySerializer ();
-				user = (UserData)model.DeserializeWithLengthPrefix (file, user, typeof(UserData), ProtoBuf.PrefixStyle.Base128, 0);
-				file.Close ();
-
-				// Completion dates are kept as strings in the file and parsed into time after
-				// loading. A bad string throws.
-				foreach (var data in user.assignedPerk) {
-					data.time = System.DateTime.Parse (data.strCompleteDate);
-				}
+				using (file)
+					user = (UserData)model.DeserializeWithLengthPrefix (file, user, typeof(UserData), ProtoBuf.PrefixStyle.Base128, 0);
 
 				if (user != null) {
+					// Completion dates are kept as strings in the file and parsed into time after
+					// loading. A bad string throws.
+					foreach (var data in user.assignedPerk) {
+						data.time = System.DateTime.Parse (data.strCompleteDate);
+					}
 					return true;
 				}
 			}
@@ -330,8 +330,8 @@ namespace Defines
 
 				System.IO.FileStream file = System.IO.File.Create (szPath);
 				ProtoBuf.Meta.TypeModel model = new MySerializer ();
-				model.SerializeWithLengthPrefix (file, user, typeof(UserData), ProtoBuf.PrefixStyle.Base128, 0);
-				file.Close ();
+				using (file)
+					model.SerializeWithLengthPrefix (file, user, typeof(UserData), ProtoBuf.PrefixStyle.Base128, 0);
 			}
 		}
 	}
@@ -439,9 +439,9 @@ namespace Defines
 				}
 				break;
 			case STATE.Dying:
-				// Dying waits on the hit clip, not Die. IsEnd switches to Standing before this
+				// Dying waits for the Die clip to end. IsEnd switches to Standing before this
 				// switches to Dead.
-				if (IsEnd ("Hit")) {
+				if (IsEnd ("Die")) {
 					SetState (STATE.Dead);
 				}
 				break;
