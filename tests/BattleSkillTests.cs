@@ -70,6 +70,7 @@ public class BattleSkillTests
 		Host.Wait (0.3f);
 		EngineHost.SetMouse (at, true);
 		EngineHost.Frame ();
+		Vector3 markSize = gm.BombMarker.transform.localScale;
 		Assert.True (gm.RangeMarker.activeSelf);
 		Assert.Equal (at.x, gm.RangeMarker.transform.position.x);
 		Assert.Equal (160, gm.RangeMarker.transform.localScale.x);
@@ -78,7 +79,11 @@ public class BattleSkillTests
 		Assert.False (gm.RangeMarker.activeSelf);
 		Assert.True (gm.BombMarker.gameObject.activeSelf);
 		Assert.Contains ("play: Bomb", Log ());
-		Host.Wait (1.5f);
+		// Aimed again during the throw's flash, the mark keeps its size.
+		gm.BombMarker.InitBomb (at);
+		Host.Wait (0.5f);
+		Assert.Equal (markSize, gm.BombMarker.transform.localScale);
+		Host.Wait (1f);
 		// 48 magical damage in an 80 radius where the bomb lands: the goblin dies.
 		Assert.Equal (0, goblin.m_nCurHp);
 		Assert.Contains ("play: GoblinDie", Log ());
@@ -163,6 +168,7 @@ public class BattleSkillTests
 	/// <summary>Timed auras on a monster undo themselves when they run out; a heal is instant and never stored.</summary>
 	[Theory]
 	[InlineData (AURA_TYPE.AURA_SLOW, 0.5f, "m_fSpeedMod", 0.5f, 1f)]
+	[InlineData (AURA_TYPE.AURA_SLOW, 0.95f, "m_fSpeedMod", 0.1f, 1f)]
 	[InlineData (AURA_TYPE.AURA_SPEED_UP, 0.5f, "m_fSpeedMod", 1.5f, 1f)]
 	[InlineData (AURA_TYPE.AURA_SHIELD, 8, "m_nShield", 8, 0)]
 	[InlineData (AURA_TYPE.AURA_EVADE, 0.3f, "m_fEvade", 0.3f, 0f)]
@@ -193,6 +199,51 @@ public class BattleSkillTests
 		Assert.True (goblin.ApplyDmg (5, ATTACK_TYPE.Physical));
 		Host.Wait (1);
 		Assert.Equal (MON_STATE.Stunning, Get<MON_STATE> (goblin, "m_state"));
+	}
+
+	/// <summary>A skill used on spawn that tints the monster (an immunity) works before its first frame.</summary>
+	[Fact]
+	public void ASpawnSkillAppliesItsAuraToTheNewMonster ()
+	{
+		CGameManager gm = Battle (0);
+		CMonSkill skill = Get<GameObject> (gm, "m_monManager").GetComponent<MonsterManager> ().mon [0].GetComponent<CMonster> ().m_skill;
+		skill.m_type = ACTIVATION_TYPE_MON.ACT_WHEN_SPAWN;
+		skill.m_skill.m_type = AURA_TYPE.AURA_PDMG_IMMUNE;
+		skill.m_skill.m_fDuration = 5;
+		CMonster goblin = Put (gm, 1, 900);
+		Assert.Equal (Color.yellow, goblin.GetComponentInChildren<tk2dSprite> ().color);
+		Assert.True (goblin.ApplyDmg (10, ATTACK_TYPE.Physical));
+		Assert.Equal (30, goblin.m_nCurHp);
+	}
+
+	/// <summary>A homing arrow steers at its target from where it is, so it hits a target that moved.</summary>
+	[Fact]
+	public void AHomingShotFollowsAMovingTarget ()
+	{
+		CGameManager gm = Battle (0);
+		CMonster goblin = Put (gm, 1, 450);
+		CFriend tify = Friend (0);
+		tify.GetPerkAbility (new PerkEffect { effect = ABILITY_TYPE.ChangeToHoming, target = ABILITY_TARGET.NormalSkill }, false);
+		tify.m_normalSkill.UseSkill (goblin.gameObject);
+		while (!Host.Active<CBullet> ().Any ())
+			EngineHost.Frame ();
+		Host.Wait (0.15f);
+		goblin.transform.position = new Vector3 (330, 560, 0);
+		Host.Wait (0.4f);
+		Assert.Equal (30 - 13, goblin.m_nCurHp);
+	}
+
+	/// <summary>A dying character plays its Die clip to the end before it is dead.</summary>
+	[Fact]
+	public void ADyingCharacterIsDeadOnlyOnceItsDieClipEnds ()
+	{
+		Battle (0);
+		CState state = Get<CState> (Friend (0), "m_state");
+		state.SetState (STATE.Dying);
+		Host.Wait (0.5f);
+		Assert.Equal (STATE.Dying, state.GetState ());
+		Host.Wait (0.7f);
+		Assert.Equal (STATE.Dead, state.GetState ());
 	}
 
 	[Fact]

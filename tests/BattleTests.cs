@@ -104,6 +104,21 @@ public class BattleTests
 		Assert.True (MyProfile.user.ClearedStage.Single ().Quest2Cleared);
 	}
 
+	/// <summary>A last wave whose wait outlasts its monsters wins when it ends.</summary>
+	[Fact]
+	public void ALastWaveEndingAfterItsMonstersAreKilledWins ()
+	{
+		CGameManager gm = BattleSkillTests.Battle (1);
+		BattleSkillTests.Get<List<Wave>> (gm, "m_Wave") [0].m_fPreWatingTime = 20;
+		Host.Wait (9);
+		foreach (CMonster mon in Monsters ())
+			mon.ApplyDmg (1000, ATTACK_TYPE.Fixed);
+		Host.Wait (2);
+		Assert.Null (GameObject.Find ("ResultSprite"));
+		Host.Wait (14);
+		Assert.Contains ("sprite ResultSprite: victory", Game.Steps ());
+	}
+
 	[Fact]
 	public void MenuPausesMonstersAndWaveClockUntilResumeAndEscapeLeavesToMain ()
 	{

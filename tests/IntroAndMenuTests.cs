@@ -27,6 +27,8 @@ public class IntroAndMenuTests
 	public void MainMenuMakesANewProfileAndPlacesTheHadCharactersThenLoadsTheSavedOne ()
 	{
 		string dir = Game.Start ();
+		// An empty save loads as none: a new profile.
+		File.WriteAllBytes (Path.Combine (dir, "user.dat"), new byte[0]);
 		string screen = Game.Steps ("wait:4");
 		Assert.Contains ("log: play: BGM_Main", screen);
 		Assert.Contains ("label Gold: 0", screen);
