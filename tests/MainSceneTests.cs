@@ -62,7 +62,11 @@ public class MainSceneTests
 		Game.Start ();
 		Game.Steps ("wait:4");
 		User.havingPixieID.Add (3);
-		string screen = Game.Steps ("click:OnGoInfo", "click:OnPixieTab", "click:OnPixieInfoButton3");
+		string tabs = Game.Steps ("click:OnGoInfo", "click:OnPixieTab");
+		Assert.Contains ("button PixieInfo1: disabled", tabs);
+		Assert.Contains ("sprite PixieInfo1: button_pixie_unknown", tabs);
+		Assert.DoesNotContain ("button PixieInfo3: disabled", tabs);
+		string screen = Game.Steps ("click:OnPixieInfoButton3");
 		Assert.Contains ("label Name: Wari", screen);
 		Assert.Contains ("label SkillName1: Slow", screen);
 		Assert.Contains ("label Effect1: 20% chance that an arrow slows", screen);

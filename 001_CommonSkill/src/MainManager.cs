@@ -257,11 +257,11 @@ public class MainManager : MonoBehaviour
 		CharPanel.SetActive(true);
 		CharInfoPup.SetActive(false);
 		TabObj.SetActive(true);
-		OnCharTab();
 		
 		PixiePanel.GetComponent<UIPanel>().alpha = 1.0f;
 		InitInfoMenu();
 		PixiePanel.SetActive(false);
+		OnCharTab();
 	}
 	
 	public void OnOption()
