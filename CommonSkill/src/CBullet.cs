@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 using System.Collections.Generic;
 
 public class CBullet : MonoBehaviour
@@ -51,7 +50,7 @@ public class CBullet : MonoBehaviour
 
 	void Out()
 	{
-		UnityEngine.Object.Destroy( gameObject );
+		Destroy( gameObject );
 	}
 
 	void Update()
@@ -123,11 +122,11 @@ public class CBullet : MonoBehaviour
 		}
 	}
 
-	public void SetType(CommonSkill.PROJ_TYPE type1, CommonSkill.PROJ_HIT_TYPE type2, CommonSkill.PROJ_HIT_EFFECT type3, CommonSkill.ATTACK_TYPE atType, CommonSkill.SKILL_TYPE2 skillType, float fRadius)
+	public void SetType(CommonSkill.PROJ_TYPE projType, CommonSkill.PROJ_HIT_TYPE projHitType, CommonSkill.PROJ_HIT_EFFECT projHitEffect, CommonSkill.ATTACK_TYPE atType, CommonSkill.SKILL_TYPE2 skillType, float fRadius)
 	{
-		m_projType = type1;
-		m_projHitType = type2;
-		m_projHitEffect = type3;
+		m_projType = projType;
+		m_projHitType = projHitType;
+		m_projHitEffect = projHitEffect;
 		m_attackType = atType;
 		m_skillType = skillType;
 		m_fHitRadius = fRadius;
@@ -138,10 +137,10 @@ public class CBullet : MonoBehaviour
 		}
 	}
 
-	public void SetOnHit(List<CommonSkill.CAura> dicOnHit)
+	public void SetOnHit(List<CommonSkill.CAura> listOnHit)
 	{
 		// The on-hit list is copied, so later changes to the caller's list do not reach this shot.
-		m_listOnHit = new List<CommonSkill.CAura>( dicOnHit );
+		m_listOnHit = new List<CommonSkill.CAura>( listOnHit );
 	}
 
 	public void SetupPos(Vector3 vStart, GameObject target)

@@ -79,14 +79,14 @@ public class CMonster : MonoBehaviour
 	
 	public bool m_bRevealed;
 	
-	float m_fDeltaTime = 0f;
+	float m_fNextSkillTime = 0f;
 	
-	float halfRadius;
+	float fGrabRange;
 	
 	public void Awake()
 	{
 		// Grab range used by TryTake: the collider radius plus a fixed margin of 14.
-		halfRadius = GetComponent<SphereCollider>().radius + 14;
+		fGrabRange = GetComponent<SphereCollider>().radius + 14;
 	}
 	
 	
@@ -138,7 +138,7 @@ public class CMonster : MonoBehaviour
 	}	
 	
 	/// <summary>
-	/// Passing true hides the bar and fades to near zero alpha at once; false shows the bar and
+	/// Passing true hides the bar and fades to near zero alpha over one second; false shows the bar and
 	/// fades to 0.4 over 0.3 seconds.
 	/// </summary>
 	public void StealthOn(bool on)
@@ -170,8 +170,8 @@ public class CMonster : MonoBehaviour
 	}
 	
 	float	startTime;
-	Color	fDestColor;
-	Color	fStartColor;
+	Color	destColor;
+	Color	startColor;
 	float	fAlphaDuration;
 	
 	/// <summary>
@@ -181,11 +181,11 @@ public class CMonster : MonoBehaviour
 	public void ChangeAlpha(float fDuration, float fTargetAlpha)
 	{
 		startTime = Time.time;
-		fStartColor = sprite.color;
-		fDestColor.a = fTargetAlpha;
-		fDestColor.r = fStartColor.r;
-		fDestColor.g = fStartColor.g;
-		fDestColor.b = fStartColor.b;
+		startColor = sprite.color;
+		destColor.a = fTargetAlpha;
+		destColor.r = startColor.r;
+		destColor.g = startColor.g;
+		destColor.b = startColor.b;
 		fAlphaDuration = fDuration;
 	}
 	
@@ -195,7 +195,7 @@ public class CMonster : MonoBehaviour
 		{
 			// The lerp factor goes past 1 on the last frame; Color.Lerp clamps it, so the target
 			// alpha is reached before the fade is switched off.
-			sprite.color = Color.Lerp(fStartColor, fDestColor, (Time.time - startTime) / fAlphaDuration);	
+			sprite.color = Color.Lerp(startColor, destColor, (Time.time - startTime) / fAlphaDuration);	
 			
 			if(Time.time - startTime > fAlphaDuration)
 			{
@@ -351,9 +351,9 @@ public class CMonster : MonoBehaviour
 		m_nHp += m_nLv * m_nHpIncPerLv;
 		
 		//status bar by default
-		GameObject pGameObject = GameObject.Find("Panel");
+		GameObject panel = GameObject.Find("Panel");
 		GameObject healthBar = Resources.Load("Prefab/UI/HealthBar", typeof(GameObject)) as GameObject;
-		barObj = NGUITools.AddChild(pGameObject, healthBar);
+		barObj = NGUITools.AddChild(panel, healthBar);
 		
 		UISprite[] sprites = barObj.GetComponentsInChildren<UISprite>();
 		foreach(UISprite sp in sprites)
@@ -365,7 +365,7 @@ public class CMonster : MonoBehaviour
 		hpBar.Init();
 		hpBar.SetParentObj(gameObject);
 		
-		m_fDeltaTime = 0;
+		m_fNextSkillTime = 0;
 		
 		m_nCurHp = m_nHp;
 		
@@ -391,7 +391,7 @@ public class CMonster : MonoBehaviour
 			|| m_skill.m_type == CommonSkill.ACTIVATION_TYPE_MON.ACT_AFTER_SEC)
 		{
 			// Timed skills store an absolute time since level load, not a countdown.
-			m_fDeltaTime = Time.timeSinceLevelLoad + m_skill.m_fTimeValue;
+			m_fNextSkillTime = Time.timeSinceLevelLoad + m_skill.m_fTimeValue;
 		}
 	}
 	
@@ -488,8 +488,8 @@ public class CMonster : MonoBehaviour
 		{
 			m_fDist -= fDist;
 			
-			Vector3 fAdvance = m_direction * fDist;
-			transform.Translate(fAdvance);
+			Vector3 vAdvance = m_direction * fDist;
+			transform.Translate(vAdvance);
 			transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.y * 0.001f);
 			TryTake();
 		}		
@@ -508,8 +508,8 @@ public class CMonster : MonoBehaviour
 		{
 			m_fDist -= fDist;
 			
-			Vector3 fAdvance = m_direction * fDist;
-			transform.Translate(fAdvance);
+			Vector3 vAdvance = m_direction * fDist;
+			transform.Translate(vAdvance);
 			transform.position = new Vector3(transform.position.x, transform.position.y, transform.position.y * 0.001f);
 			TryTake();
 		}			
@@ -564,12 +564,12 @@ public class CMonster : MonoBehaviour
 			
 			m_fDist -= fDist;
 			
-			Vector3 fAdvance = m_direction * fDist;
+			Vector3 vAdvance = m_direction * fDist;
 			fAccumTime += Time.deltaTime * m_fSpeedMod * 0.4f;
-			fAdvance.y = Mathf.Lerp(-fCurveMaxValue, fCurveMaxValue, Mathf.PingPong(fAccumTime, 1.0f));
+			vAdvance.y = Mathf.Lerp(-fCurveMaxValue, fCurveMaxValue, Mathf.PingPong(fAccumTime, 1.0f));
 			
 			// Y is set directly from the swing, not added, so the path oscillates around y = 0.
-			transform.position = new Vector3(transform.position.x + fAdvance.x, fAdvance.y, fAdvance.y * 0.001f);
+			transform.position = new Vector3(transform.position.x + vAdvance.x, vAdvance.y, vAdvance.y * 0.001f);
 			TryTake();
 		}		
 	}
@@ -582,24 +582,23 @@ public class CMonster : MonoBehaviour
 	{
 		if(nWp < 0)
 		{
-			nWp = 0;
 			return;
 		}
 		
 		if(m_moveType != Defines.MOVE_TYPE.WalkOneWay && m_moveType != Defines.MOVE_TYPE.WalkClever && !bSpecialUnit)return;
 		
 		m_fDist = Vector3.Distance(m_waypoints[nWp].position, transform.position);
-		float carrierDist = Vector3.Distance(m_targetPosition, transform.position);
+		float fTreasureDist = Vector3.Distance(m_targetPosition, transform.position);
 		
 		
 		// Heads for the treasure only when it is free, closer than the waypoint, and the unit is
 		// neither carrying, escaping nor already going there.
-		if(m_fDist > carrierDist && !m_bCarrying && !bGotoTreasure &&
+		if(m_fDist > fTreasureDist && !m_bCarrying && !bGotoTreasure &&
 			m_gameManager.m_carrier == null &&
 			!m_bEscaping)
 		{
 			bGotoTreasure = true;
-			m_fDist = carrierDist;
+			m_fDist = fTreasureDist;
 			m_direction = m_targetPosition - transform.position;
 		}
 		else
@@ -623,7 +622,7 @@ public class CMonster : MonoBehaviour
 	public void TryTake()
 	{
 		// Both the trigger contact and the distance check must pass.
-		if(m_bInTouch && Vector3.Distance(transform.position, m_targetPosition) < halfRadius)
+		if(m_bInTouch && Vector3.Distance(transform.position, m_targetPosition) < fGrabRange)
 		{
 			if(m_gameManager.m_carrier == null)
 			{
@@ -750,12 +749,12 @@ public class CMonster : MonoBehaviour
 		
 		if(m_skill.m_type == CommonSkill.ACTIVATION_TYPE_MON.ACT_BY_CHECK_PROB)
 		{
-			if(m_fDeltaTime <= Time.timeSinceLevelLoad)
+			if(m_fNextSkillTime <= Time.timeSinceLevelLoad)
 			{
-				m_fDeltaTime = Time.timeSinceLevelLoad + m_skill.m_fTimeValue;
+				m_fNextSkillTime = Time.timeSinceLevelLoad + m_skill.m_fTimeValue;
 				
 				// m_fActValue is a chance from 0 to 1, tried once per m_fTimeValue seconds.
-				if(m_skill.m_fActValue >= UnityEngine.Random.Range (0.0f, 1.0f))
+				if(m_skill.m_fActValue >= Random.Range (0.0f, 1.0f))
 				{
 					ApplySkill();
 				}
@@ -775,7 +774,7 @@ public class CMonster : MonoBehaviour
 		}
 		else if(m_skill.m_type == CommonSkill.ACTIVATION_TYPE_MON.ACT_AFTER_SEC)
 		{
-			if(m_fDeltaTime <= Time.timeSinceLevelLoad)
+			if(m_fNextSkillTime <= Time.timeSinceLevelLoad)
 			{
 				ApplySkill();
 				m_skill.m_type = CommonSkill.ACTIVATION_TYPE_MON.ACT_NONE;
@@ -960,14 +959,12 @@ public class CMonster : MonoBehaviour
 		
         if (m_bFly && !bSpecialUnit)
         {
-            float fCarrierDist = Vector3.Distance(m_targetPosition, transform.position);
-
-            m_fDist = fCarrierDist;
+            m_fDist = Vector3.Distance(m_targetPosition, transform.position);
             m_direction = m_targetPosition - transform.position;
 			
 			if(m_moveType == Defines.MOVE_TYPE.FlyCurve)
 			{
-				fCurveMaxValue = UnityEngine.Random.Range(-50f, 50f);
+				fCurveMaxValue = Random.Range(-50f, 50f);
 				
 				// The arc centre sits halfway along the direction vector, taken relative to the
 				// origin, pushed up or down at random and kept within plus or minus 50.
@@ -984,7 +981,7 @@ public class CMonster : MonoBehaviour
 			}
 			else if(m_moveType == Defines.MOVE_TYPE.FlyZigZag)
 			{
-				fCurveMaxValue = UnityEngine.Random.Range(20f, 60f);
+				fCurveMaxValue = Random.Range(20f, 60f);
 			}
 			
 			
@@ -1151,7 +1148,7 @@ public class CMonster : MonoBehaviour
     {
 		// A dodge is rolled before the death check and returns false, the same as hitting a dying
 		// unit.
-		if(m_fEvade > UnityEngine.Random.Range(0f, 1f))
+		if(m_fEvade > Random.Range(0f, 1f))
 		{
 			return false;
 		}

@@ -13,12 +13,10 @@ public class CPath : MonoBehaviour {
 	public  bool    debugRender = true;
 	// Use this for initialization
 	void Awake () {
-		return;	
 	}
 	
 	// Use this for initialization
 	void Start () {
-		return;	
 	}
 	
 	void OnDestroy () {

@@ -10,9 +10,9 @@ public class NcDetachObject : NcEffectBehaviour
 	/// </summary>
 	public static NcDetachObject Create(GameObject parentObj, GameObject linkObject)
 	{
-		NcDetachObject parent = parentObj.AddComponent<NcDetachObject>();
-		parent.m_LinkGameObject = linkObject;
-		return parent;
+		NcDetachObject detachObj = parentObj.AddComponent<NcDetachObject>();
+		detachObj.m_LinkGameObject = linkObject;
+		return detachObj;
 	}
 
 	public override void OnUpdateEffectSpeed(float fSpeedRate, bool bRuntime)

@@ -404,7 +404,7 @@ public class CSkill
 		}
 
 		// Apply projectile to the target.
-		public void ProcessProjHit (GameObject target, List<CAura> dicOnHit)
+		public void ProcessProjHit (GameObject target, List<CAura> listOnHit)
 		{
 			if (target && m_owner) {
 				bool bIsMiss = false;
@@ -420,7 +420,7 @@ public class CSkill
 					// Uses the auras the projectile carried instead of this skill's shared list,
 					// which has already been cleared after launch.
 					if (target.GetComponent<CMonster> ().ApplyDmg (nDmg, m_attackType)) {
-						ProcessOnHit (target, dicOnHit);
+						ProcessOnHit (target, listOnHit);
 						PlayHitSound ();
 					}
 				}
@@ -522,13 +522,13 @@ public class CSkill
 			}
 		}
 
-		public void ProcessWideBullet (Vector3 vPos, List<CAura> dicOnHit, float fRadius)
+		public void ProcessWideBullet (Vector3 vPos, List<CAura> listOnHit, float fRadius)
 		{
 			List<GameObject> objs = new List<GameObject> ();
 			m_gm.GetMonsterInRadius (vPos, fRadius, m_skillType2, ref objs);
 
 			foreach (var obj in objs) {
-				ProcessProjHit (obj, dicOnHit);
+				ProcessProjHit (obj, listOnHit);
 			}
 
 			// Friendly auras are centred on the impact point and use skill range, not the blast
