@@ -8,8 +8,8 @@ using UnityEngine;
 
 public class CGameManager : MonoBehaviour
 {
-	int m_bDeployMode = -1;
-	UnityEngine.Vector3 m_ClickedPos;
+	int m_nDeployMode = -1;
+	Vector3 m_ClickedPos;
     public GameObject m_carrier;
     GameObject m_player;
     GameObject m_pDeploying;
@@ -35,8 +35,8 @@ public class CGameManager : MonoBehaviour
 	public Material MatPhysic;
 	public Material MatMasic;
 
-	public UnityEngine.Camera m_cam;
-    public UnityEngine.Camera uiCam;
+	public Camera m_cam;
+    public Camera uiCam;
     public CPath[] m_path1;
     GameObject m_monManager;
     GameObject m_friendManager;
@@ -85,7 +85,7 @@ public class CGameManager : MonoBehaviour
     public UISprite ResultSprite;
     
     public TouchMark BombMarker;
-    public UnityEngine.GameObject RangeMarker;
+    public GameObject RangeMarker;
 
     public TouchMark[] marker = new TouchMark[3];
     int markerCounter;
@@ -206,7 +206,7 @@ public class CGameManager : MonoBehaviour
             if (curTime >= subWave.m_fStartTime && subWave.m_nCurMobCount < subWave.m_nMaxMobCount)
             {
                 eof = false;
-                float temp = curTime - subWave.m_fStartTime;
+                float fElapsed = curTime - subWave.m_fStartTime;
 
                 // An interval of zero or below would divide by zero or spawn without limit, so it
                 // is forced to one second.
@@ -216,11 +216,11 @@ public class CGameManager : MonoBehaviour
                 // nCount is how many intervals have passed since the sub-wave start. A mob spawns
                 // when nCount catches up with the number already spawned, so there is at most one
                 // spawn per frame for each check.
-                int nCount = (int)(temp / subWave.m_fSpawnInterval);
+                int nCount = (int)(fElapsed / subWave.m_fSpawnInterval);
 
                 // Without this extra spawn the first mob would need nCount to reach 0 on a frame.
                 // This spawns it straight away, and the check below then takes over from count 1.
-                if (subWave.m_nCurMobCount == 0 && nCount == 0 && temp > 0.001f)
+                if (subWave.m_nCurMobCount == 0 && nCount == 0 && fElapsed > 0.001f)
                 {
                     Spawn(subWave.m_nMobID, subWave.m_nMobLv, subWave.m_nPathID, subWave.m_nAltPathID);
                     ++subWave.m_nCurMobCount;
@@ -373,7 +373,7 @@ public class CGameManager : MonoBehaviour
         float fRadius = m_player.GetComponent<CFriend>().m_activeSkill.m_fHitRadius * 2.0f;
 
         RangeMarker.transform.localScale = new Vector3(fRadius, fRadius, 1.0f);
-        RangeMarker.gameObject.SetActive(false);
+        RangeMarker.SetActive(false);
         if (Defines.MyProfile.user.SelectedPixieID > 0)
         {
             // The pixie is placed at a fixed offset from the player. Its one or two perk effects
@@ -382,7 +382,7 @@ public class CGameManager : MonoBehaviour
             GameObject spawn = (GameObject)GameObject.Instantiate(m_PixieManager.GetComponent<PixieManager>().Spawn(Defines.MyProfile.user.SelectedPixieID), vPos, this.transform.rotation);
             Pixie = spawn.GetComponent<CPixie>();
 
-            DataModels.PerkEffect perkEffect = new DataModels.PerkEffect();
+            PerkEffect perkEffect = new PerkEffect();
             perkEffect.effect = Pixie.data.effect1;
             perkEffect.effectValue = Pixie.data.effectValue1;
             perkEffect.duration = Pixie.data.effectDuration1;
@@ -520,8 +520,7 @@ public class CGameManager : MonoBehaviour
     private void ChangeAspect()
 	{
         float fWidthRate = 1.8f;
-        float fScreenRate = 0f;
-		fScreenRate = (float)Screen.width / (float)Screen.height;
+        float fScreenRate = (float)Screen.width / (float)Screen.height;
 		
 		float fRetainRate = fScreenRate / fWidthRate;
 		
@@ -568,7 +567,7 @@ public class CGameManager : MonoBehaviour
     IEnumerator SetDeployMode(int nFriendID)
     {
         yield return new WaitForSeconds(0.2f);
-        m_bDeployMode = nFriendID;
+        m_nDeployMode = nFriendID;
     }
 
     IEnumerator SetResume(float fTime)
@@ -700,8 +699,6 @@ public class CGameManager : MonoBehaviour
         if (gameOver)
             return;
 
-        float fRealTime = Time.timeSinceLevelLoad;
-
         // A press held for 0.1 s without release turns into a drag. fDragStart stays 0 when no
         // press is active, which the 0.01 check relies on.
         if (fDragStart + 0.1f <= Time.timeSinceLevelLoad && fDragStart > 0.01f && !bDrag)
@@ -734,7 +731,7 @@ public class CGameManager : MonoBehaviour
                 // The tap position is used at depth -3 for friend picking and skill aiming; -10
                 // applies only while deploy mode is active.
                 m_ClickedPos.z = -10;
-                if (m_bDeployMode == -1 && !DeployMenu.activeInHierarchy)
+                if (m_nDeployMode == -1 && !DeployMenu.activeInHierarchy)
                 {
                     GameObject target = null;
                     m_ClickedPos.z = -3;
@@ -805,17 +802,17 @@ public class CGameManager : MonoBehaviour
 
         // bWaveDone becomes true only when every wave reports WAVE_DONE. NotifyRemove needs that
         // together with zero live monsters to declare a win.
-        bool bDone = false;
+        bool bWaveRemaining = false;
         for (int i = 0; i < m_Wave.Count; ++i)
         {
             Wave wave = m_Wave[i];
             if (ProcessWave(wave) >= 0)
             {
-                bDone = true;
+                bWaveRemaining = true;
                 break;
             }
         }
-        if (!bDone)
+        if (!bWaveRemaining)
         {
             // The last wave ending with no monster left wins here, as no death is left to check it.
             if (!bWaveDone && m_Wave.Count > 0 && m_flyMonsters.Count + m_groundMonsters.Count == 0 && m_carrier == null)
@@ -862,7 +859,7 @@ public class CGameManager : MonoBehaviour
     {
         m_ClickedPos = m_cam.ScreenToWorldPoint(Input.mousePosition);
         m_ClickedPos.z = -3;
-        if (m_bDeployMode >= 0)
+        if (m_nDeployMode >= 0)
         {
             if (m_ClickedPos.y > Screen.height)
             {
@@ -875,7 +872,7 @@ public class CGameManager : MonoBehaviour
             }
             
             m_ClickedPos.z = 0;
-            if (m_bDeployMode == 100)
+            if (m_nDeployMode == 100)
             {
                 GameObject spawn = (GameObject)GameObject.Instantiate(m_Sprite, GetClickedPos(), m_player.transform.rotation);
                 spawn.GetComponent<tk2dSpriteAnimator>().playAutomatically = true;
@@ -883,7 +880,7 @@ public class CGameManager : MonoBehaviour
                 GameObject sCount = GameObject.Find("SCount");
                 sCount.GetComponent<UILabel>().text = nSpriteCount.ToString();
 
-                m_bDeployMode = -1;
+                m_nDeployMode = -1;
             }
             else
             {
@@ -915,10 +912,10 @@ public class CGameManager : MonoBehaviour
 			WarningSign.SetActive(true);
             bPerfectDefence = false;
             m_carrier = caller;
-            Bounds temp = m_carrier.GetComponent<CMonster>().m_animation.GetComponent<tk2dSprite>().GetBounds();
+            Bounds bounds = m_carrier.GetComponent<CMonster>().m_animation.GetComponent<tk2dSprite>().GetBounds();
             float fSc = m_carrier.GetComponent<CMonster>().m_animation.transform.localScale.y;
 
-            SpriteHeight = temp.size.y * fSc;
+            SpriteHeight = bounds.size.y * fSc;
 
             m_treasure.renderer.enabled = false;
             return true;
@@ -1451,7 +1448,7 @@ public class CGameManager : MonoBehaviour
         if (!forTutorial)
             bPause = false;
 
-        if (nCountdown > -1 || bPause || bTutorialPause || m_bDeployMode > 0)
+        if (nCountdown > -1 || bPause || bTutorialPause || m_nDeployMode > 0)
             return;
 
         // The pause length is passed to friends and waves so their timers skip over the paused
@@ -1519,7 +1516,7 @@ public class CGameManager : MonoBehaviour
 
     public void OnSpawnFriend()
     {
-        if (m_bDeployMode == -1)
+        if (m_nDeployMode == -1)
         {
             DeployMenu.SetActive(true);
             AnimateMenu(true);
@@ -1554,7 +1551,7 @@ public class CGameManager : MonoBehaviour
         Destroy(m_pDeploying);
         m_pDeploying = null;
 
-        m_bDeployMode = -1;
+        m_nDeployMode = -1;
 
         StartCoroutine(SetResume(0.3f));
     }
@@ -1602,7 +1599,7 @@ public class CGameManager : MonoBehaviour
         MenuButton.gameObject.SetActive(true);
 
         --Defines.MyProfile.nAvailableCount;
-        m_bDeployMode = -1;
+        m_nDeployMode = -1;
 
         if (bTutorialPause && tutorial.CanEnd())
         {
@@ -1831,7 +1828,7 @@ public class CGameManager : MonoBehaviour
                 tutorial.StartTutorial4_2(targetChar.transform.position);
             }
 
-            if (m_bDeployMode == 1 && !DeployMenu.activeInHierarchy && !Defines.MyProfile.IsTutorialPlayed[5] && !bTutorialPause)
+            if (m_nDeployMode == 1 && !DeployMenu.activeInHierarchy && !Defines.MyProfile.IsTutorialPlayed[5] && !bTutorialPause)
             {
                 Defines.MyProfile.IsTutorialPlayed[5] = true;
                 Pause(true);
