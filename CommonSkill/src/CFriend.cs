@@ -876,13 +876,13 @@ public class CFriend : MonoBehaviour
     
 	public void GetAura(CAura aura)
 	{
-		CAura pos = new CAura();
-		pos.Set(aura);
+		CAura liveAura = new CAura();
+		liveAura.Set(aura);
 		// m_fDuration is reused to hold the end time: an aura of 5 s gained at 30 s ends at 35 s.
-		pos.m_fDuration = Time.timeSinceLevelLoad + aura.GetDuration();	// set end time.
-		m_liveAura.Add(pos);
+		liveAura.m_fDuration = Time.timeSinceLevelLoad + aura.GetDuration();	// set end time.
+		m_liveAura.Add(liveAura);
         
-		switch (pos.m_type)
+		switch (liveAura.m_type)
 		{
 			case AURA_TYPE.AURA_ATK_DMGNRATE:
 	            {

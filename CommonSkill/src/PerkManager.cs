@@ -42,7 +42,6 @@ public class PerkManager : MonoBehaviour {
 		if(!CanTraining(charID, perkID))
 			return false;
 
-		DataModels.PerkData addData = new DataModels.PerkData();
 		Defines.MyProfile.user.charData[charID].obtainPerkList.Add(perkID);
 		
 		return true;

@@ -81,9 +81,9 @@ namespace DataModels
         /// </summary>
         public float GetExpRate()
         {
-            var nNext = (float)GetNextExp(nLv);
+            float fNextExp = GetNextExp(nLv);
 
-            return (float)nExp / nNext;
+            return nExp / fNextExp;
         }
     }
 }

@@ -443,7 +443,7 @@ public class CSkill
 			PreProcChance (ref fHitRange, ref attackType, ref projType);
 
 			GameObject temp = (GameObject)GameObject.Instantiate (m_bullet, m_owner.transform.position, m_owner.transform.rotation);
-			CBullet bullet = (CBullet)temp.GetComponent<CBullet> ();
+			CBullet bullet = temp.GetComponent<CBullet> ();
 
 			bullet.SetSkill (this);
 			bullet.SetupPos (m_owner.transform.position, target);
@@ -484,7 +484,7 @@ public class CSkill
 			PreProcChance (ref fHitRange, ref attackType, ref projType);
 
 			GameObject temp = (GameObject)GameObject.Instantiate (m_bullet, m_owner.transform.position, m_owner.transform.rotation);
-			CBullet bullet = (CBullet)temp.GetComponent<CBullet> ();
+			CBullet bullet = temp.GetComponent<CBullet> ();
 
 			bullet.SetSkill (this);
 			bullet.SetupPos (m_owner.transform.position, vTargetPos);

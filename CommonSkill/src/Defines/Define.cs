@@ -215,38 +215,38 @@ namespace Defines
 		/// </summary>
 		public static void Init ()
 		{
-			CharInfo user1 = new CharInfo ();
-			user1.nID = 0;
-			user1.status = CHAR_STATUS.STAT_WAITING;
-			user.charData.Add (user1);
-			user1 = new CharInfo ();
-			user1.nID = 1;
-			user1.status = CHAR_STATUS.STAT_WAITING;
-			user.charData.Add (user1);
-			user1 = new CharInfo ();
-			user1.nID = 2;
-			user1.status = CHAR_STATUS.STAT_UNKNOWN;
-			user.charData.Add (user1);
-			user1 = new CharInfo ();
-			user1.nID = 3;
-			user1.status = CHAR_STATUS.STAT_UNKNOWN;
-			user.charData.Add (user1);
-			user1 = new CharInfo ();
-			user1.nID = 4;
-			user1.status = CHAR_STATUS.STAT_UNKNOWN;
-			user.charData.Add (user1);
-			user1 = new CharInfo ();
-			user1.nID = 5;
-			user1.status = CHAR_STATUS.STAT_UNKNOWN;
-			user.charData.Add (user1);
-			user1 = new CharInfo ();
-			user1.nID = 6;
-			user1.status = CHAR_STATUS.STAT_UNKNOWN;
-			user.charData.Add (user1);
-			user1 = new CharInfo ();
-			user1.nID = 7;
-			user1.status = CHAR_STATUS.STAT_UNKNOWN;
-			user.charData.Add (user1);
+			CharInfo charInfo = new CharInfo ();
+			charInfo.nID = 0;
+			charInfo.status = CHAR_STATUS.STAT_WAITING;
+			user.charData.Add (charInfo);
+			charInfo = new CharInfo ();
+			charInfo.nID = 1;
+			charInfo.status = CHAR_STATUS.STAT_WAITING;
+			user.charData.Add (charInfo);
+			charInfo = new CharInfo ();
+			charInfo.nID = 2;
+			charInfo.status = CHAR_STATUS.STAT_UNKNOWN;
+			user.charData.Add (charInfo);
+			charInfo = new CharInfo ();
+			charInfo.nID = 3;
+			charInfo.status = CHAR_STATUS.STAT_UNKNOWN;
+			user.charData.Add (charInfo);
+			charInfo = new CharInfo ();
+			charInfo.nID = 4;
+			charInfo.status = CHAR_STATUS.STAT_UNKNOWN;
+			user.charData.Add (charInfo);
+			charInfo = new CharInfo ();
+			charInfo.nID = 5;
+			charInfo.status = CHAR_STATUS.STAT_UNKNOWN;
+			user.charData.Add (charInfo);
+			charInfo = new CharInfo ();
+			charInfo.nID = 6;
+			charInfo.status = CHAR_STATUS.STAT_UNKNOWN;
+			user.charData.Add (charInfo);
+			charInfo = new CharInfo ();
+			charInfo.nID = 7;
+			charInfo.status = CHAR_STATUS.STAT_UNKNOWN;
+			user.charData.Add (charInfo);
 		
 			for (int i = 0; i < 5; i++) {
 				// Only the first five of the seven tutorial flags are reset.
@@ -275,13 +275,13 @@ namespace Defines
 		{
 			string szPath = Application.dataPath + "/Resources/Perk/header.bytes";
 			if (System.IO.File.Exists (szPath)) {
-				List<int> list1 = new List<int> ();
+				List<int> perkIDs = new List<int> ();
 				System.IO.FileStream file = System.IO.File.Open (szPath, System.IO.FileMode.Open);
 				ProtoBuf.Meta.TypeModel model = new MySerializer ();
 				using (file)
-					model.DeserializeWithLengthPrefix (file, list1, typeof(List<int>), ProtoBuf.PrefixStyle.Base128, 0);
+					model.DeserializeWithLengthPrefix (file, perkIDs, typeof(List<int>), ProtoBuf.PrefixStyle.Base128, 0);
 
-				foreach (var nID in list1) {
+				foreach (var nID in perkIDs) {
 					szPath = Application.dataPath + "/Resources/Perk/" + nID.ToString () + ".bytes";
 					if (System.IO.File.Exists (szPath)) {
 						PerkData info = new PerkData ();
