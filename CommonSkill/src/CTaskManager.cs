@@ -286,7 +286,6 @@ public class CTaskManager : MonoBehaviour
 				info.taskName = getTaskString(t5) + getPlace(t5);
 				break;
 			case TASK_TYPE.Sales :
-				TASK t6 = TASK.SellingSupplies;
 				info.nReward = info.nLv * 5 + 5;
 				info.nExp = info.nLv * 5 + 10;
 				info.nEstTime = info.nLv * 1;
@@ -371,12 +370,12 @@ public class CTaskManager : MonoBehaviour
 	{
 		int nResult = 0;
 		
-		DateTime backupTime = nextCreationTime;
+		DateTime checkTime = nextCreationTime;
 		// If fCreationDuration is 0 the time never advances, and only the nMaxTask cap ends the
 		// loop.
-		while(DateTime.Compare(DateTime.Now, backupTime) >= 0)
+		while(DateTime.Compare(DateTime.Now, checkTime) >= 0)
 		{
-			backupTime = backupTime.Add (new TimeSpan(0, fCreationDuration, 0));
+			checkTime = checkTime.Add (new TimeSpan(0, fCreationDuration, 0));
 			nResult++;
 			if(nResult >= nMaxTask)
 				break;

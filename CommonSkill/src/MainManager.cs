@@ -192,21 +192,21 @@ public class MainManager : MonoBehaviour
 		float curAspect = 1.8f;
 		float screenAspect = (float)Screen.width / (float)Screen.height;
 		
-		float aspectRadio = screenAspect / curAspect;
-		if(aspectRadio < 1.0f)
+		float aspectRatio = screenAspect / curAspect;
+		if(aspectRatio < 1.0f)
 		{
 			Rect temp = camera.camera.rect;
 			
 			temp.width = 1.0f;
-			temp.height = aspectRadio;
+			temp.height = aspectRatio;
 			temp.x = 0.0f;
-			temp.y = (1.0f - aspectRadio) / 2.0f;
+			temp.y = (1.0f - aspectRatio) / 2.0f;
 			
 			camera.camera.rect = temp;
 		}
 		else
 		{
-			float width2 = 1.0f / aspectRadio;
+			float width2 = 1.0f / aspectRatio;
 			
 			Rect temp = camera.camera.rect;
 			
@@ -463,9 +463,9 @@ public class MainManager : MonoBehaviour
 		GoldText.text = Defines.MyProfile.user.nMoney.ToString();
 	}
 	
-	public void CreatePopup(string nMessage)
+	public void CreatePopup(string strMessage)
 	{
-		MessageText.text = nMessage;
+		MessageText.text = strMessage;
 		PopupPanel.SetActive(true);
 	}
 	

@@ -9,7 +9,7 @@ public class ResourcePanel : MonoBehaviour {
 	int curValue;
 	int addedValue;
 	public float duration;
-	private float interporationTime;
+	private float interpolationTime;
 
 	// Use this for initialization
 	void Start () {
@@ -26,10 +26,10 @@ public class ResourcePanel : MonoBehaviour {
 
 		// With duration 2 and addedValue 100, at 0.5 s the label shows curValue + 25. When time
 		// passes duration, the total is committed and addedValue is reset to 0.
-		if(interporationTime <= duration && addedValue != 0)
+		if(interpolationTime <= duration && addedValue != 0)
 		{
-			interporationTime += Time.deltaTime;
-			if(interporationTime > duration)
+			interpolationTime += Time.deltaTime;
+			if(interpolationTime > duration)
 			{
 				curValue += addedValue;
 				addedValue = 0;
@@ -41,7 +41,7 @@ public class ResourcePanel : MonoBehaviour {
 			else
 			{
 				
-				float a = (interporationTime/duration);
+				float a = (interpolationTime/duration);
 				int  c = (int)(addedValue * a);
 				if(text != null)
 				{
@@ -71,7 +71,7 @@ public class ResourcePanel : MonoBehaviour {
 	/// </summary>
 	public void Add(int nExtra)
 	{
-		interporationTime = 0;
+		interpolationTime = 0;
 		addedValue += nExtra;
 	}
 }

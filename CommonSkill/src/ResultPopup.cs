@@ -196,7 +196,6 @@ public class ResultPopup : MonoBehaviour {
 		{
 			if(d.nID == nID)
 			{
-				d.nID = nID;
 				d.nLv = nLv;
 				d.fExpRate = fExpRate;
 				d.isLvUp = isLvUp;

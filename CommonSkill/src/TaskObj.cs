@@ -61,10 +61,10 @@ public class TaskObj : MonoBehaviour {
 				{	
 					if(timeText)
 					{
-						System.TimeSpan t1 = CompleteTime - System.DateTime.Now;
+						System.TimeSpan remain = CompleteTime - System.DateTime.Now;
 						// Shows whole minutes and seconds without padding, so 1 h 5 min 3 s
 						// displays as "65:3".
-						timeText.text = ((int)t1.TotalMinutes).ToString()+":"+ t1.Seconds.ToString();
+						timeText.text = ((int)remain.TotalMinutes).ToString()+":"+ remain.Seconds.ToString();
 					}
 				}
 			}
@@ -144,8 +144,8 @@ public class TaskObj : MonoBehaviour {
 			{	
 				if(timeText)
 				{
-					System.TimeSpan t3 = CompleteTime - System.DateTime.Now;
-					timeText.text = t3.Minutes.ToString()+":"+ t3.Seconds.ToString();
+					System.TimeSpan remain = CompleteTime - System.DateTime.Now;
+					timeText.text = remain.Minutes.ToString()+":"+ remain.Seconds.ToString();
 					completeMark.SetActive(false);
 				}
 			}
@@ -240,8 +240,8 @@ public class TaskObj : MonoBehaviour {
 		else
 		{	
 			bComplete = false;
-			System.TimeSpan t3 = CompleteTime - System.DateTime.Now;
-			timeText.text = "estimated time : " + t3.Minutes.ToString()+":"+ t3.Seconds.ToString();
+			System.TimeSpan remain = CompleteTime - System.DateTime.Now;
+			timeText.text = "estimated time : " + remain.Minutes.ToString()+":"+ remain.Seconds.ToString();
 			
 			if(getButton)
 			{

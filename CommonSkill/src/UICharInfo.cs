@@ -58,8 +58,8 @@ public class UICharInfo : MonoBehaviour
     public GameObject PerkButton;
     public GameObject SetButton;
 
-    UnityEngine.Color NormalColor;
-    UnityEngine.Color PressedColor;
+    Color NormalColor;
+    Color PressedColor;
 
     //사용 가능한 수련 횟수
     public UILabel ATCount;
@@ -98,10 +98,10 @@ public class UICharInfo : MonoBehaviour
         Popup.SetActive(false);
         PerkPage.SetActive(false);
 
-        ExpBar.gameObject.GetComponent<CHealthBar>().UpdateDisplay(0.5f);
+        ExpBar.UpdateDisplay(0.5f);
 
         // PressedColor comes from the button's hover colour, and NormalColor must be read before
-        // line 105 overwrites the label colour.
+        // the label colour is overwritten below.
         PressedColor = SkillButton.GetComponent<UIButton>().hover;
         NormalColor = SkillButton.GetComponentInChildren<UILabel>().color;
         // The skill tab starts out selected, matching PerkPage being hidden above.
@@ -297,21 +297,21 @@ public class UICharInfo : MonoBehaviour
             SpecialText.gameObject.SetActive(false);
         }
 
-        CommonSkill.CSkill Skill = info.m_normalSkill;
-        CommonSkill.CSkill Skill2 = info.m_activeSkill;
+        CommonSkill.CSkill normalSkill = info.m_normalSkill;
+        CommonSkill.CSkill activeSkill = info.m_activeSkill;
 
-        SkillName1.text = Skill.skillName;
+        SkillName1.text = normalSkill.skillName;
         // Damage is base plus level times per-level gain, e.g. 10 + 4 * 3 = 22.
-        Dmg1.text = (Skill.m_nDmg + nLv * Skill.m_nDmgIncPerLv).ToString();
-        DmgType1.text = Skill.m_attackType.ToString();
+        Dmg1.text = (normalSkill.m_nDmg + nLv * normalSkill.m_nDmgIncPerLv).ToString();
+        DmgType1.text = normalSkill.m_attackType.ToString();
 
         // Bonus is a fraction taken off the fire rate, e.g. 2.0 - 2.0 * 0.25 = 1.5 sec.
-        float CoolTime =  Skill.m_fFireRate - Skill.m_fFireRate * Skill.m_fBonusFireRate;
+        float CoolTime =  normalSkill.m_fFireRate - normalSkill.m_fFireRate * normalSkill.m_fBonusFireRate;
 
         CoolTime1.text = CoolTime.ToString() + " sec";
-        Range1.text = Skill.m_fSkillRange.ToString() + " m";
-        Targets1.text = Skill.m_skillType2.ToString();
-        Type1.text = GetOnHitText( Skill );
+        Range1.text = normalSkill.m_fSkillRange.ToString() + " m";
+        Targets1.text = normalSkill.m_skillType2.ToString();
+        Type1.text = GetOnHitText( normalSkill );
 
         string type;
 
@@ -324,16 +324,16 @@ public class UICharInfo : MonoBehaviour
             type = " (Active type)";
         }
 
-        SkillName2.text = Skill2.skillName + type;
-        Dmg2.text = (Skill2.m_nDmg + nLv * Skill2.m_nDmgIncPerLv).ToString();
-        DmgType2.text = Skill2.m_attackType.ToString();
+        SkillName2.text = activeSkill.skillName + type;
+        Dmg2.text = (activeSkill.m_nDmg + nLv * activeSkill.m_nDmgIncPerLv).ToString();
+        DmgType2.text = activeSkill.m_attackType.ToString();
 
-         CoolTime = Skill2.m_fFireRate - Skill2.m_fFireRate * Skill2.m_fBonusFireRate;
+         CoolTime = activeSkill.m_fFireRate - activeSkill.m_fFireRate * activeSkill.m_fBonusFireRate;
 
         CoolTime2.text = CoolTime.ToString() + " sec";
-        Range2.text = Skill2.m_fSkillRange.ToString() + " m";
-        Targets2.text = Skill2.m_skillType2.ToString();
-        Type2.text = GetOnHitText(Skill2);
+        Range2.text = activeSkill.m_fSkillRange.ToString() + " m";
+        Targets2.text = activeSkill.m_skillType2.ToString();
+        Type2.text = GetOnHitText(activeSkill);
     }
 
     /// <summary>
