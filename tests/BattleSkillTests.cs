@@ -8,7 +8,7 @@ using SmoothMoves;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 11, 16 and 17: fighting, the pixie, the test stage; and the rules they rest on.</summary>
+/// <summary>Fighting, the pixie, the test stage; and the rules they rest on.</summary>
 public class BattleSkillTests
 {
 	/// <summary>The battle scene on that stage, as pressing play on it: a new player (Tify, Bardo and the had ones), the guides already seen.</summary>

@@ -8,7 +8,7 @@ using Defines;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 10, 13 and 14: the battle's waves and treasure, the menu and leaving, the result; and the rules they rest on.</summary>
+/// <summary>The battle's waves and treasure, the menu and leaving, the result; and the rules they rest on.</summary>
 public class BattleTests
 {
 	/// <summary>A new player's way in: the main menu, then the first stage of the stage select (with or without its guides).</summary>

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static BattleSkillTests;
 
-/// <summary>Jobs 12 and 15: deploying friends, and the guides of stages 1 to 3.</summary>
+/// <summary>Deploying friends, and the guides of stages 1 to 3.</summary>
 public class DeployAndTutorialTests
 {
 	static bool Moves (CMonster mon)

@@ -4,7 +4,7 @@ using DataModels;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1 to 3: the splash, the main menu, the options and volume.</summary>
+/// <summary>The splash, the main menu, the options and volume.</summary>
 public class IntroAndMenuTests
 {
 	[Fact]

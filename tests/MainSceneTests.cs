@@ -4,7 +4,7 @@ using DataModels;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 4 to 8 in the main scene (character and pixie info, perk training, the task board), and the rules they rest on.</summary>
+/// <summary>The main scene (character and pixie info, perk training, the task board), and the rules they rest on.</summary>
 public class MainSceneTests
 {
 	static string Text (string name)

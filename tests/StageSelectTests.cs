@@ -4,7 +4,7 @@ using Defines;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 9: stage select (pages, stars, locks, starting a stage, the notices).</summary>
+/// <summary>Stage select (pages, stars, locks, starting a stage, the notices).</summary>
 public class StageSelectTests
 {
 	[Fact]
